@@ -1,0 +1,63 @@
+using System;
+
+namespace Belrarix.Objects.Finance
+{
+    /// <summary>
+    /// Exchange and routing identifiers.
+    /// </summary>
+    public static class Exchanges
+    {
+        #region Exchange MIC
+        /// <summary>
+        /// As defined on http://www.iso15022.org/MIC/homepageMIC.htm
+        /// </summary>
+        public enum ExchangeMIC
+        {
+            XXXX,
+            ARCX,
+            BATE,
+            BATS,
+            CHIX,
+            EDGA,
+            EDGX,
+            MTAA,
+            NOME,
+            TRQX,
+            XAMS,
+            XASE,
+            XBRU,
+            XETR,
+            XEUR,
+            XFRA,
+            XLIF,
+            XLIS,
+            XLON,
+            XLUX,
+            XMIL,
+            XNAS,
+            XNYS,
+            XPAR,
+            XSWX
+        }
+        #endregion
+
+
+
+        public enum Destinations
+        {
+            BATE,
+            BATE_CYCLE,
+            CHIX,
+            XLON
+        }
+
+        /// <summary>
+        /// Maps a market to the exchange with the same enum name. When no name matches, the method
+        /// returns false and exchange is set to the default value XXXX.
+        /// </summary>
+        public static Boolean TryGetExchangeMIC(Markets.MarketMIC market, out Exchanges.ExchangeMIC exchange)
+        {
+            return Enum.TryParse<ExchangeMIC>(market.ToString(), out exchange);
+        }
+    }
+}
