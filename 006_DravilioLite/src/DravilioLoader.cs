@@ -10,11 +10,9 @@ using NLog;
 using Belrarix;
 using Belrarix.Data;
 using Belrarix.Data.Finance;
-using Belrarix.Data.Contracts;
 using Belrarix.Feeds.Finance.Bats.Adaptors;
 using Belrarix.Feeds.Finance.MarketData;
 using Belrarix.Feeds.Finance.Simulators;
-using Belrarix.Feeds.Finance.SterlingTrader.Adaptors;
 using Belrarix.Feeds.Finance.Trading;
 using Belrarix.Structure.Finance.Strategies.FractionPrototype;
 

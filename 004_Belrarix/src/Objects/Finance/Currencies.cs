@@ -1,6 +1,6 @@
 namespace Belrarix.Objects.Finance
 {
-    public struct Currencies 
+    namespace Currencies
     {
         /// <summary>
         /// GBX and GBP are separate entries, so pence and pounds count as different currencies.

@@ -5,7 +5,7 @@ namespace Belrarix.Objects.Finance
     /// <summary>
     /// Exchange and routing identifiers.
     /// </summary>
-    public static class Exchanges
+    namespace Exchanges
     {
         #region Exchange MIC
         /// <summary>
@@ -37,7 +37,14 @@ namespace Belrarix.Objects.Finance
             XNAS,
             XNYS,
             XPAR,
-            XSWX
+            XSWX,
+            TRAD,
+            Nasdaq,
+            AMS,
+            ASX,
+            BATS_EU,
+            BATS_US,
+            LSE
         }
         #endregion
 
@@ -48,9 +55,14 @@ namespace Belrarix.Objects.Finance
             BATE,
             BATE_CYCLE,
             CHIX,
-            XLON
+            XLON,
+            CHIX_EU,
+            BATS_EU,
+            LSE
         }
 
+        public static class ExchangeMarkets
+        {
         /// <summary>
         /// Maps a market to the exchange with the same enum name. When no name matches, the method
         /// returns false and exchange is set to the default value XXXX.
@@ -58,6 +70,7 @@ namespace Belrarix.Objects.Finance
         public static Boolean TryGetExchangeMIC(Markets.MarketMIC market, out Exchanges.ExchangeMIC exchange)
         {
             return Enum.TryParse<ExchangeMIC>(market.ToString(), out exchange);
+        }
         }
     }
 }

@@ -1,10 +1,10 @@
 namespace Belrarix.Objects.Finance
 {
-    public static class Phases
+    namespace Phases
     {
         /// <summary>
         /// Closed is the first member, so a default Phase value is Closed.
         /// </summary>
-        public enum Phase { Closed, Open, Halted, OpeningAuction, ClosingAuction, IntradayAuction};
+        public enum Phase { Closed, Open, Halted, OpeningAuction, ClosingAuction, IntradayAuction, NORMAL, Auction, Trading };
     }
 }

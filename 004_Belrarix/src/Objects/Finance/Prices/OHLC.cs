@@ -1,5 +1,4 @@
 using System;
-using Belrarix.Objects.Utilities;
 
 namespace Belrarix.Objects.Finance.Prices
 {

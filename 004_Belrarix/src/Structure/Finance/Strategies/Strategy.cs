@@ -1,6 +1,5 @@
 using System.Threading;
 using Belrarix.Objects.Finance.Assets.Stock;
-using Belrarix.Feeds.Finance.MarketData.Archive;
 using Belrarix.Feeds.Finance.MarketData;
 using NLog;
 

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using Belrarix.Feeds.Finance.MarketData;
 using Belrarix.Objects.Finance.Assets;
 using Belrarix.Objects.Finance.Assets.Stock;
-using Belrarix.Objects.Finance.System;
 using NLog;
 
 namespace Belrarix.Structure.Finance.Strategies.FractionPrototype

@@ -6,14 +6,11 @@ using System.Threading;
 using System.ComponentModel;
 using Belrarix.Objects.Finance.Orders;
 using Belrarix.Objects.Finance.Prices;
-using Belrarix.Objects.Finance.Time;
 using Belrarix.Objects.Finance.Assets;
 using Belrarix.Objects.Finance.Assets.Stock;
-using Belrarix.Objects.Finance.Exchange;
 using Belrarix.Toolbox.Collections.TimeSeries;
 using Belrarix.Structure.Finance.Strategies;
 using Belrarix.Feeds.Finance.MarketData;
-using Belrarix.Feeds.Finance.MarketData.Archive;
 using Belrarix.Feeds.Finance.Trading;
 using NLog;
 
