@@ -93,7 +93,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionPrototype
                 // The old symbol is unsubscribed before Security is replaced, so updates for it
                 // stop reaching this component.
                 _marketFeed.UnsubscribeLast(Security, this);
-                Security = Manager.Data.AddStock(value);
+                _primarySecurity = Manager.Data.AddStock(value);
                 _marketFeed.SubscribeLast(Security, this);
                 NotifyPropertyChanged("SymbolA");
             }
@@ -107,9 +107,9 @@ namespace Belrarix.Structure.Finance.Strategies.FractionPrototype
             }
             set
             {
-                _marketFeed.UnsubscribeLast(Security, this);
-                Security = Manager.Data.AddStock(value);
-                _marketFeed.SubscribeLast(Security, this);
+                _marketFeed.UnsubscribeLast(SecurityPair, this);
+                _securityPair = Manager.Data.AddStock(value);
+                _marketFeed.SubscribeLast(SecurityPair, this);
                 NotifyPropertyChanged("SymbolB");
             }
         }
