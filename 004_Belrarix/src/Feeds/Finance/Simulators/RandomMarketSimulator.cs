@@ -30,6 +30,8 @@ namespace Belrarix.Feeds.Finance.Simulators
 
         /// Simulator Price Decimal Progression
         private static readonly decimal DEFAULT_TICK = 0.05m;
+        /// Milliseconds between price updates
+        private const int PERIOD = 1000;
 
         private Timer _timer;
         private Random _random;
@@ -69,10 +71,12 @@ namespace Belrarix.Feeds.Finance.Simulators
         public bool Start()
         {
             // The single-argument Timer constructor creates a timer that does not fire until
-            // Change is called on it. So SendPrice is not scheduled yet.
+            // Change is called on it.
             _timer = new Timer(new TimerCallback(SendPrice));
             // InitialisePrices needs this generator, so it must not be called before Start.
             _random = new Random();
+            IsStarted = true;
+            _timer.Change(0, PERIOD);
 
             // Start returns true on every call.
             return true;
@@ -83,6 +87,15 @@ namespace Belrarix.Feeds.Finance.Simulators
         /// </summary>
         public void Stop()
         {
+            IsStarted = false;
+            // Waits for a SendPrice already running, so no price is sent once Stop returns.
+            using (var stopped = new ManualResetEvent(false))
+            {
+                if (_timer.Dispose(stopped))
+                {
+                    stopped.WaitOne();
+                }
+            }
         }
 
         /// <summary>
@@ -91,6 +104,36 @@ namespace Belrarix.Feeds.Finance.Simulators
         /// <param name="state"></param>
         private void SendPrice(object state)
         {
+            foreach (var stock in _mapSecuritiesCount.Where(pair => pair.Value > 0).Select(pair => pair.Key))
+            {
+                // A stock without a price yet, or too low to move down, starts from a new one.
+                if ((decimal)stock.Prices.Last.Price <= DEFAULT_TICK)
+                {
+                    InitialisePrices(stock);
+                }
+                // The last price moves one tick up or down; bid and ask sit one tick either side.
+                var last = (decimal)stock.Prices.Last.Price + (_random.Next(2) == 0 ? -DEFAULT_TICK : DEFAULT_TICK);
+                var now = DateTime.Now;
+                stock.Prices.Last.Update((double)last, stock.Prices.Last.Volume, now);
+                stock.Prices.Bid.Update((double)(last - DEFAULT_TICK), stock.Prices.Bid.Volume, now);
+                stock.Prices.Ask.Update((double)(last + DEFAULT_TICK), stock.Prices.Ask.Volume, now);
+
+                List<IMarketUpdateBid> bids;
+                if (_mapBidRequests.TryGetValue(stock, out bids))
+                {
+                    bids.ForEach(callback => callback.OnPriceBid(stock, stock.Prices.Bid));
+                }
+                List<IMarketUpdateAsk> asks;
+                if (_mapAskRequests.TryGetValue(stock, out asks))
+                {
+                    asks.ForEach(callback => callback.OnPriceAsk(stock, stock.Prices.Ask));
+                }
+                List<IMarketUpdateLast> lasts;
+                if (_mapLastRequests.TryGetValue(stock, out lasts))
+                {
+                    lasts.ForEach(callback => callback.OnPriceLast(stock, stock.Prices.Last));
+                }
+            }
         }
 
         /// <summary>

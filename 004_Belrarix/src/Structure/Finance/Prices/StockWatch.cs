@@ -15,6 +15,7 @@ namespace Belrarix.Structure.Finance.Prices
             Ask = new PriceVolume(PriceVolume.PriceType.Ask);
             Last = new PriceVolume(PriceVolume.PriceType.Last);
             OHLC = new OHLC();
+            Depth = new OrderBook(this);
         }
 
         public IStock Stock { get; private set; }
@@ -28,5 +29,10 @@ namespace Belrarix.Structure.Finance.Prices
         public OHLC OHLC { get; private set; }
 
         public double VWAP { get; set; }
+
+        /// <summary>
+        /// The order book that keeps Bid, Ask and Last for a feed that sends orders.
+        /// </summary>
+        public OrderBook Depth { get; private set; }
     }
 }

@@ -5,6 +5,7 @@ using Belrarix.Objects.Finance.Assets.Stock;
 using Belrarix.Objects.Finance.Phases;
 using Belrarix.Objects.Finance.Prices;
 using Belrarix.Structure.Finance.Prices;
+using NLog;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,6 +25,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
     {
         #region Fields
 
+        private static readonly Logger Log = LogManager.GetCurrentClassLogger();
         private const int BUFFERSIZE = 1024;
         private const char TERMINATOR = '\n';
         /// <summary>
@@ -184,8 +186,8 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                                 int termPos = input.IndexOf(TERMINATOR);
 
                                 // Splits every complete line in the buffered text into one client
-                                // message. A terminator at position zero does not enter this loop.
-                                while (termPos > 0)
+                                // message; an empty line is one too, and fails to parse.
+                                while (termPos >= 0)
                                 {
                                     _batsPitchClient.EnqueueMessage(input.Substring(0, termPos));
                                     // Drops the message and its terminator from the pending text;
@@ -203,6 +205,11 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                             }
                         }
                     }
+                }
+                // The close waits until the client has handled every line, unless Stop ends it.
+                while (IsStarted && _batsPitchClient.Count > 0)
+                {
+                    Thread.Sleep(10);
                 }
                 SendClosePrices();
                 _isProcessingFile = false;
@@ -408,7 +415,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
         /// </summary>
         public void MessageFailure(IMessage message)
         {
-            // Nothing to do.
+            Log.Error("MessageFailure {0}", message);
         }
 
         /// <summary>

@@ -43,9 +43,8 @@ namespace Belrarix.Feeds.Finance.Bats.PitchClient
         /// </summary>
         internal static bool TryParseMessage(ref string inbound, ref IMessage message)
         {
-            // Guards the index read at S_MESSAGETYPE_LOC. A string exactly 9 characters long still
-            // passes this check, and the type lookup at index 9 then throws.
-            if (inbound.Length < S_MESSAGETYPE_LOC)
+            // Guards the index read at S_MESSAGETYPE_LOC.
+            if (inbound.Length <= S_MESSAGETYPE_LOC)
             {
                 message = Error.GetInstance($"Sequenced message failed minimum length check of {S_MESSAGETYPE_LOC}", ref inbound);
                 return false; //early return

@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using Belrarix.Feeds.Finance.Bats.Adaptors;
+using Belrarix.Objects.Finance.Assets.Stock;
+using Belrarix.Objects.Finance.Markets;
+using Belrarix.Objects.Finance.Prices;
+using Belrarix.Structure.Finance.Prices;
+using Xunit;
+
+namespace Belrarix.Tests
+{
+    public class PitchReplayTests
+    {
+        [Fact]
+        public void ReplaySendsBestPricesTradesAndTheCloseOfSubscribedStocks()
+        {
+            string[] lines =
+            {
+                "S28800000A000000000001B000100AAA   0000105000Y",
+                "S28800100A000000000002S000200AAA   0000106000Y",
+                "S28800200A000000000003B000050AAA   0000105000Y",
+                "S28800300a000000000004S0000000300BBB   0000000000202500000Y",
+                "S28800400A000000000005B000100CCC   0000050000Y",
+                "S28800500",
+                "",
+                "S28800600E000000000001000040000000000009",
+                "S28800700X000000000002000200",
+                "S28800800E000000000002000010000000000010",
+                "S28800900P000000000000B000500BBB   0000201000000000000011",
+                "S28801000e0000000000040000000300000000000012",
+            };
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(folder);
+            var file = new FileInfo(Path.Combine(folder, "pitch.gz"));
+            using (var gzip = new GZipStream(file.Create(), CompressionMode.Compress))
+            {
+                byte[] text = Encoding.ASCII.GetBytes(string.Join("\n", lines) + "\n");
+                gzip.Write(text, 0, text.Length);
+            }
+            var aaa = new StockSecurity("AAA", MarketMIC.XLON);
+            var bbb = new StockSecurity("BBB", MarketMIC.XLON);
+            var ccc = new StockSecurity("CCC", MarketMIC.XLON);
+            var updates = new TestPriceUpdates();
+            var adaptor = new PitchFileMarketFeedAdaptor();
+            foreach (var stock in new[] { aaa, bbb })
+            {
+                adaptor.SubscribeBid(stock, updates);
+                adaptor.SubscribeAsk(stock, updates);
+                adaptor.SubscribeLast(stock, updates);
+            }
+
+            Assert.True(adaptor.Start());
+            adaptor.ProcessFile(file);
+            adaptor.Stop();
+            Directory.Delete(folder, true);
+
+            Assert.Equal(new[]
+            {
+                "Bid 10.5x100 08:00:00.000", "Ask 10.6x200 08:00:00.100", "Bid 10.5x150 08:00:00.200",
+                "Bid 10.5x110 08:00:00.600", "Last 10.5x40 08:00:00.600", "Ask 0x0 08:00:00.700",
+                "Last 10.5x40 16:29:59.000",
+            }, updates.Of(aaa));
+            Assert.Equal(new[]
+            {
+                "Ask 20.25x300 08:00:00.300", "Last 20.1x500 08:00:00.900",
+                "Ask 0x0 08:00:01.000", "Last 20.25x300 08:00:01.000", "Last 20.25x300 16:29:59.000",
+            }, updates.Of(bbb));
+            Assert.Empty(updates.Of(ccc));
+            Assert.Equal(0ul, ccc.Prices.Bid.Volume);
+        }
+
+        [Fact]
+        public void OrderBookKeepsTheBestLevelOfEachSide()
+        {
+            var watch = new StockWatch(new StockSecurity("AAA", MarketMIC.XLON));
+            var time = DateTime.Today;
+            PriceVolume best, last;
+            bool ended;
+
+            Assert.True(watch.Depth.OrderAdd("1", true, 10.0, 100, time, out best));
+            Assert.Equal("100@10", best.ToString());
+            Assert.False(watch.Depth.OrderAdd("2", true, 9.9, 50, time, out best));
+            Assert.True(watch.Depth.OrderAdd("3", false, 10.2, 70, time, out best));
+            Assert.Equal(PriceVolume.PriceType.Ask, best.Type);
+            Assert.Equal("70@10.2", best.ToString());
+
+            Assert.True(watch.Depth.OrderExecution("1", 40, time, out last, out best, out ended));
+            Assert.Equal("40@10", last.ToString());
+            Assert.Equal("60@10", best.ToString());
+            Assert.False(ended);
+            Assert.True(watch.Depth.OrderExecution("1", 60, time, out last, out best, out ended));
+            Assert.Equal("50@9.9", watch.Bid.ToString());
+            Assert.True(ended);
+
+            Assert.False(watch.Depth.OrderCancel("3", 0, time, out best, out ended));
+            Assert.False(ended);
+            Assert.True(watch.Depth.OrderCancel("3", 70, time, out best, out ended));
+            Assert.Equal("0@0", best.ToString());
+            Assert.True(ended);
+            Assert.False(watch.Depth.OrderExecution("3", 10, time, out last, out best, out ended));
+            Assert.Null(last);
+        }
+    }
+}
