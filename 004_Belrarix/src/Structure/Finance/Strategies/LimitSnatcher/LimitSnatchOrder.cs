@@ -32,7 +32,7 @@ namespace Belrarix.Structure.Finance.Strategies.LimitSnatcher
             lock (_lock)
             {
                 // Only one order may be outstanding; it is cleared when a terminal or rejected
-                // update arrives.
+                // update arrives, or when the feed refuses it.
                 if (_order != null)
                 {
                     Log.Info("{0}|Snatch is busy snatching existing order", _callback.ToString());
@@ -45,7 +45,10 @@ namespace Belrarix.Structure.Finance.Strategies.LimitSnatcher
                 _order = new Order(account, stock, isBuy, price, quantity, Order.OrderType.Limit, Order.TimeInForce.IOC);
                 if (Log.IsInfoEnabled)
                     Log.Info("{0}|Snatch attempting to snatch Order({1})", _callback.ToString(), _order);
-                return _tradingFeed.TrySubmitOrder(_order, this, out message);
+                if (_tradingFeed.TrySubmitOrder(_order, this, out message))
+                    return true;
+                _order = null;
+                return false;
             }
         }
 
@@ -64,7 +67,10 @@ namespace Belrarix.Structure.Finance.Strategies.LimitSnatcher
                 if (Log.IsInfoEnabled)
                     Log.Info("{0}|Snatch attempting to snatch Order({1})", _callback.ToString(), _order);
                 // Same as the other overload but routed to the given destination.
-                return _tradingFeed.TrySubmitOrder(_order, this, dest, out message);
+                if (_tradingFeed.TrySubmitOrder(_order, this, dest, out message))
+                    return true;
+                _order = null;
+                return false;
             }
         }
 

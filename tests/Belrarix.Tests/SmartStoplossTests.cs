@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using Belrarix.Feeds.Finance.Simulators;
+using Belrarix.Objects.Finance.Assets;
+using Belrarix.Objects.Finance.Assets.Stock;
+using Belrarix.Objects.Finance.Exchanges;
+using Belrarix.Objects.Finance.Markets;
+using Belrarix.Objects.Finance.Orders;
+using Belrarix.Structure.Finance.Strategies;
+using Belrarix.Structure.Finance.Strategies.SmartStoploss;
+using Xunit;
+
+namespace Belrarix.Tests
+{
+    /// <summary>
+    /// Each price is sent only while no fill is being reported on that stock: the stock drops a
+    /// contended tick with Debug.Fail, which ends a debug test run.
+    /// </summary>
+    public class SmartStoplossTests : ISmartStoplossCallback
+    {
+        private readonly BlockingCollection<string> _events = new BlockingCollection<string>();
+
+        public string Id { get { return "SmartStoplossTests"; } }
+        void ISmartStoplossCallback.OnSmartStoplossComplete(SmartStoplossOrder order) { _events.Add("complete"); }
+        void ISmartStoplossCallback.OnSmartStoplossFill(SmartStoplossOrder order) { _events.Add("fill " + order.ExitOrder.QuantityFilled + "@" + order.ExitOrder.PriceAverage); }
+
+        private string Next() { return _events.Wait("no stoploss event"); }
+
+        private static StockListing NewListing(string symbol)
+        {
+            return new StockListing(new StockSecurity(symbol, MarketMIC.XLON), ExchangeMIC.XLON, TickStatic.Default(), 1);
+        }
+
+        [Fact]
+        public void LongStoplossSellsWhenTheBidFallsToTheStop()
+        {
+            var feed = new PushMarketFeed();
+            var manager = new SmartStoplossManagement(feed, new TradingSimulator());
+            StockListing listing = NewListing("BARC.LN");
+            SmartStoplossOrder stoploss = manager.CreateSmartStoploss(new Strategy(listing.Security), this, "ACC1", listing, true, 110, 95, 300);
+
+            feed.Bid(listing.Security, 96);
+            feed.Ask(listing.Security, 94);
+            Assert.True(stoploss.IsProfitActive);
+            feed.Bid(listing.Security, 95);
+
+            Assert.Equal("fill 300@95", Next());
+            Assert.Equal("complete", Next());
+            Assert.False(stoploss.IsProfitActive);
+            Assert.False(stoploss.ExitOrder.IsBuy);
+            Assert.Equal(Order.OrderType.Market, stoploss.ExitOrder.Type);
+            Assert.True(SpinWait.SpinUntil(() => feed.Bids.IsEmpty && feed.Asks.IsEmpty && feed.Lasts.IsEmpty, 5000));
+        }
+
+        [Fact]
+        public void TargetsExitEitherSideAndARefusedExitStillCompletes()
+        {
+            var feed = new PushMarketFeed();
+            var trading = new ScriptedTradingFeed();
+            var manager = new SmartStoplossManagement(feed, trading);
+            StockListing shortListing = NewListing("LLOY.LN");
+            SmartStoplossOrder shortStop = manager.CreateSmartStoploss(new Strategy(shortListing.Security), this, "ACC1", shortListing, false, 90, 105, 200);
+
+            feed.Bid(shortListing.Security, 80);
+            feed.Ask(shortListing.Security, 90);
+            Tuple<Order, Feeds.Finance.Trading.IOrderEvent> exit = trading.Next();
+            Assert.True(exit.Item1.IsBuy);
+            Assert.Equal(90m, exit.Item1.Price);
+            Assert.Equal(200u, exit.Item1.Quantity);
+            exit.Item2.OrderUpdate(exit.Item1, Order.Status.Canceled);
+            Assert.Equal("complete", Next());
+
+            StockListing longListing = NewListing("AZN.LN");
+            SmartStoplossOrder longStop = manager.CreateSmartStoploss(new Strategy(longListing.Security), this, "ACC1", longListing, true, 110, 95, 100);
+            trading.Refuse = "Disconnected";
+            feed.Last(longListing.Security, 110);
+            Assert.Equal("complete", Next());
+            Assert.False(longStop.ExitOrder.IsBuy);
+            Assert.Equal("Disconnected", longStop.ExitOrder.Text);
+        }
+    }
+}
