@@ -177,7 +177,7 @@ namespace Belrarix.Structure.Finance.Strategies.Dastan
 
         public Side Direction
         {
-            get { return _isBuy ? Side.BUY : Side.SELL; }
+            get { return _isBuy ? Side.Long : Side.Short; }
         }
 
         public uint Quantity
@@ -361,11 +361,11 @@ namespace Belrarix.Structure.Finance.Strategies.Dastan
                         if (caller.QuantityFilled > 0)
                         {
                             if (Log.IsWarnEnabled) Log.Warn("{0}|Terrapin entry leg partially failed but will continue with remaining quantity achieved {1}@{2}",
-                                _logId, caller.Quantity, caller.AveragePrice);
-                            EntryActual = caller.AveragePrice;
+                                _logId, caller.QuantityFilled, caller.AveragePrice);
                             // refresh the current market position
-                            Quantity = caller.Quantity;
-                            _quantityRemain = caller.Quantity;
+                            Quantity = caller.QuantityFilled;
+                            _quantityRemain = caller.QuantityFilled;
+                            EntryActual = caller.AveragePrice;
                             _orderEntry = null;
                         }
                         else
@@ -454,7 +454,7 @@ namespace Belrarix.Structure.Finance.Strategies.Dastan
 
         /// <summary>
         /// Uses the actual entry price once filled, otherwise the target. For a sell of 50 GBX
-        /// shares, entry 100 and exit 102 give (102 - 100) * 50 / 100 = 1.
+        /// shares, entry 102 and exit 100 give (102 - 100) * 50 / 100 = 1.
         /// </summary>
         private double CalculateProfit(double exitPrice)
         {
@@ -465,7 +465,7 @@ namespace Belrarix.Structure.Finance.Strategies.Dastan
             else
                 entryPrice = _priceEntryActual;
 
-            return _isBuy ? (entryPrice - exitPrice) * _quantityInitial / _divisor : (exitPrice - entryPrice) * _quantityInitial / _divisor;
+            return _isBuy ? (exitPrice - entryPrice) * _quantityInitial / _divisor : (entryPrice - exitPrice) * _quantityInitial / _divisor;
         }
 
         private void NotifyPropertyChanged(String propertyName)

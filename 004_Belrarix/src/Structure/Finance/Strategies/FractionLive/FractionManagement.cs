@@ -11,12 +11,11 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
     public class FractionManagement
     {
         /// <summary>
-        /// Session times of day; 16.27 hours is 16:16:12 and 16.45 hours is 16:27, not 16:27 and
-        /// 16:45.
+        /// Session times of day: bars from 08:00, no entry from 16:27, open units exit from 16:45.
         /// </summary>
         public static readonly TimeSpan TIME_BARS_START = TimeSpan.FromHours(8);
-        public static readonly TimeSpan TIME_LAST_ENTRY = TimeSpan.FromHours(16.27);
-        public static readonly TimeSpan TIME_EXIT_ALL = TimeSpan.FromHours(16.45);
+        public static readonly TimeSpan TIME_LAST_ENTRY = new TimeSpan(16, 27, 0);
+        public static readonly TimeSpan TIME_EXIT_ALL = new TimeSpan(16, 45, 0);
 
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
 

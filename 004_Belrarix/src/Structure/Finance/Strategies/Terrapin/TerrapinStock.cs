@@ -8,6 +8,7 @@ using Belrarix.Objects.Finance.Orders;
 using Belrarix.Objects.Finance.Prices;
 using Belrarix.Objects.Finance.Assets;
 using Belrarix.Objects.Finance.Assets.Stock;
+using Currencies = Belrarix.Objects.Finance.Currencies;
 using Belrarix.Toolbox.Collections.TimeSeries;
 using Belrarix.Structure.Finance.Strategies;
 using Belrarix.Feeds.Finance.MarketData;
