@@ -114,15 +114,6 @@ namespace Belrarix.Data.Finance.BelrarixData
         _counterBulkRowsWritten = 0;
       }
 
-      // Only one background thread is ever started per instance.
-      if (_rowDataQueueThread == null)
-      {
-        _rowDataQueueThread = new System.Threading.Thread(ProcessBulkCopyQueue);
-        _rowDataQueueThread.Name = this.FeedName;
-        _rowDataQueueThread.Priority = System.Threading.ThreadPriority.BelowNormal;
-        _rowDataQueueThread.Start();
-      }
-
       // All columns reject null, so a row with a missing value fails at Rows.Add and is counted as
       // a lost data point.
       if (_dataTablePricesIntraday == null)
@@ -183,6 +174,15 @@ namespace Belrarix.Data.Finance.BelrarixData
         column.AllowDBNull = false;
         _dataTablePricesIntraday.Columns.Add(column);
       }
+
+      // Only one background thread is ever started per instance, once the table it reads exists.
+      if (_rowDataQueueThread == null)
+      {
+        _rowDataQueueThread = new System.Threading.Thread(ProcessBulkCopyQueue);
+        _rowDataQueueThread.Name = this.FeedName;
+        _rowDataQueueThread.Priority = System.Threading.ThreadPriority.BelowNormal;
+        _rowDataQueueThread.Start();
+      }
     }
     private void DisposeBulkCopy()
     {
@@ -207,6 +207,7 @@ namespace Belrarix.Data.Finance.BelrarixData
         try
         {
           _stopwatchBulkWrites.Start();
+          _bulkCopy.WriteToServer(_dataTablePricesIntraday);
           _stopwatchBulkWrites.Stop();
           duration = _stopwatchBulkWrites.ElapsedMilliseconds == 0 ? 1 : (_stopwatchBulkWrites.ElapsedMilliseconds);
 
@@ -327,6 +328,7 @@ namespace Belrarix.Data.Finance.BelrarixData
           try
           {
             _stopwatchBulkWrites.Start();
+            _bulkCopy.WriteToServer(localCopyPricesIntraday);
             _stopwatchBulkWrites.Stop();
             duration = _stopwatchBulkWrites.ElapsedMilliseconds == 0 ? 1 : (_stopwatchBulkWrites.ElapsedMilliseconds);
 

@@ -20,10 +20,13 @@ namespace Belrarix.Data.Finance.LiquidTickData
 
 		private const string TABLELASTS = "LiquidView.dbo.PricesIntradayTrades";
 
+		private const string TABLEQUOTES = "LiquidView.dbo.PricesIntradayQuotes";
+
 		private const int MAX_LASTS_FLUSH = 50;
 
 		private LiquidTickDataTEST01DataContext _linq;
 		private DataTable _dataTableLast;
+		private DataTable _dataTableQuote;
 		private SqlBulkCopy _bulkCopy;
 		private Thread _rowDataQueueThread;
 		private bool _continueBulkInsert;
@@ -69,6 +72,19 @@ namespace Belrarix.Data.Finance.LiquidTickData
 				column = new DataColumn("Phase", typeof(string)); column.AllowDBNull = false; _dataTableLast.Columns.Add(column);
 			}
 
+			if (_dataTableQuote == null)
+			{
+				// The columns of dbo.PricesIntradayQuotes in its order, as the bulk copy maps them by position.
+				_dataTableQuote = new DataTable(TABLEQUOTES);
+				foreach (var c in new[] { ("UpdateDate", typeof(DateTime)), ("UpdateTime", typeof(TimeSpan)), ("Symbol", typeof(string)), ("Phase", typeof(string)),
+					("LastPrice", typeof(decimal)), ("LastVolume", typeof(long)), ("LastUpdated", typeof(bool)),
+					("BidPrice", typeof(decimal)), ("BidVolume", typeof(long)), ("BidUpdated", typeof(bool)),
+					("AskPrice", typeof(decimal)), ("AskVolume", typeof(long)), ("AskUpdated", typeof(bool)) })
+				{
+					_dataTableQuote.Columns.Add(new DataColumn(c.Item1, c.Item2) { AllowDBNull = false });
+				}
+			}
+
 			// The background thread starts from the constructor and runs until Dispose clears
 			// _continueBulkInsert.
 			if (_rowDataQueueThread == null)
@@ -111,7 +127,20 @@ namespace Belrarix.Data.Finance.LiquidTickData
 			double bidPrice, int bidSize, bool bidUpdated,
 			double askPrice, int askSize, bool askUpdated)
 		{
-
+			try
+			{
+				// As with lasts, a quote is queued only while the loop is running. The decimal casts
+				// throw for NaN or infinity, which loses the quote.
+				if (_continueBulkInsert)
+				{
+					lock (_dataTableQuote)
+					{
+						_dataTableQuote.Rows.Add(timeStamp.Date, timeStamp.TimeOfDay, symbol, phase,
+							(decimal)lastPrice, lastSize, lastUpdated, (decimal)bidPrice, bidSize, bidUpdated, (decimal)askPrice, askSize, askUpdated);
+					}
+				}
+			}
+			catch (Exception ex) { Log.Debug("QueueQuoteUpdate Lost data point due to " + ex.ToString()); }
 		}
 
 		/// <summary>
@@ -120,6 +149,7 @@ namespace Belrarix.Data.Finance.LiquidTickData
 		void ProcessBulkCopyQueue()
 		{
 			DataTable localData;
+			DataTable localQuotes;
 
 			Stopwatch stopwatchFlush = Stopwatch.StartNew();
 			Stopwatch stopwatchBulkWrite = Stopwatch.StartNew();
@@ -131,10 +161,10 @@ namespace Belrarix.Data.Finance.LiquidTickData
 
 			while (_continueBulkInsert)
 			{
-				// A flush starts when more than 50 rows are queued, when the row count has stayed
-				// the same for 120 one-second checks (about two minutes), or while _flushCounter
-				// is positive.
-				if (_dataTableLast.Rows.Count > MAX_LASTS_FLUSH  || flushCount >= flushWait || _flushCounter > 0)
+				// A flush starts when more than 50 lasts or 50 quotes are queued, when the row count
+				// has stayed the same for 120 one-second checks (about two minutes), or while
+				// _flushCounter is positive.
+				if (_dataTableLast.Rows.Count > MAX_LASTS_FLUSH || _dataTableQuote.Rows.Count > MAX_LASTS_FLUSH || flushCount >= flushWait || _flushCounter > 0)
 				{
 					stopwatchFlush.Stop(); stopwatchBulkWrite.Stop();
 					// The elapsed time is forced to at least 1 ms, so the value is never zero.
@@ -156,6 +186,7 @@ namespace Belrarix.Data.Finance.LiquidTickData
 					try
 					{
 						stopwatchBulkWrite.Start();
+						_bulkCopy.WriteToServer(localData);
 						Log.Info("{0} Lasts saved to database in {1} milliseconds", localData.Rows.Count, stopwatchBulkWrite.ElapsedMilliseconds);
 						stopwatchBulkWrite.Reset();
 
@@ -173,6 +204,26 @@ namespace Belrarix.Data.Finance.LiquidTickData
 					}
 					localData.Clear();
 
+					// The quotes go the same way to their own table.
+					lock (_dataTableQuote)
+					{
+						localQuotes = _dataTableQuote.Copy();
+						_dataTableQuote.Rows.Clear();
+					}
+
+					_bulkCopy.DestinationTableName = TABLEQUOTES;
+
+					try
+					{
+						_bulkCopy.WriteToServer(localQuotes);
+						Log.Info("{0} Quotes saved to database", localQuotes.Rows.Count);
+					}
+					catch (Exception ex)
+					{
+						Log.Error("Failed to bulk write Quotes to server, error message was: " + ex.ToString());
+						lock (_dataTableQuote) { _dataTableQuote.Merge(localQuotes); }
+					}
+
 					stopwatchBulkWrite.Start();
 					stopwatchFlush.Start();
 
@@ -181,15 +232,16 @@ namespace Belrarix.Data.Finance.LiquidTickData
 				}
 				else
 				{
-					if (_dataTableLast.Rows.Count > 0)
+					int queued = _dataTableLast.Rows.Count + _dataTableQuote.Rows.Count;
+					if (queued > 0)
 					{
 						// The count only counts as idle when it has not changed since the last
 						// check; any new row restarts the two-minute wait.
-						if (_dataTableLast.Rows.Count == lastCheckAmount) flushCount++;
+						if (queued == lastCheckAmount) flushCount++;
 						else
 						{
 							flushCount = 0;
-							lastCheckAmount = _dataTableLast.Rows.Count;
+							lastCheckAmount = queued;
 						}
 					}
 				}
