@@ -86,12 +86,13 @@ namespace Belrarix.Apps.Finance.SterlingTrader
 
         public override Boolean Start()
         {
-            return base.Start();
+            return IsStarted = base.Start();
         }
 
         public override void Stop()
         {
             base.Stop();
+            IsStarted = false;
         }
 
         //////////////////////////////////////////////////////////////////////////
@@ -233,6 +234,138 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                 message = "ClientOrderId not mapped";
             }
 
+            return false;
+        }
+
+        /// <summary>
+        /// Sends a new order to the destination of its listing's exchange and returns true with
+        /// "PendingNew". Returns false when its client id is already mapped.
+        /// </summary>
+        public Boolean TrySubmitOrder(Order order, IOrderEvent callback, out String message)
+        {
+            return TrySubmitOrder(order, callback, GetSTIDestination(order.Listing.Exchange), out message);
+        }
+
+        /// <summary>
+        /// Same as the overload above, routed to the given destination.
+        /// </summary>
+        public Boolean TrySubmitOrder(Order order, IOrderEvent callback, Destinations dest, out String message)
+        {
+            return TrySubmitOrder(order, callback, GetSTIDestination(dest), out message);
+        }
+
+        private Boolean TrySubmitOrder(Order order, IOrderEvent callback, String destination, out String message)
+        {
+            const String METHOD_NAME = "TrySubmitOrder";
+
+            BraveNex.structSTIOrder structOrder = new BraveNex.structSTIOrder();
+            structOrder.bstrAccount = order.Account;
+            structOrder.bstrSymbol = order.Listing.Symbol;
+            structOrder.bstrSide = order.IsBuy ? "B" : "S";
+            structOrder.nQuantity = (Int32)order.Quantity;
+            structOrder.fLmtPrice = (Double)order.Price;
+            structOrder.nPriceType = (Int32)GetSTIPriceType(order.Type);
+            structOrder.bstrTif = ((Char)GetSTItif(order.Duration)).ToString();
+            structOrder.bstrDestination = destination;
+            structOrder.bstrListingExch = GetSTIListingExcahnge(order.Listing.Exchange);
+            structOrder.bstrClOrderId = order.OrderIdClient;
+
+            // Mapped before it is sent, so that the first update finds it
+            OrderCallback orderCallback = new OrderCallback(order, callback, structOrder);
+            if (_mapOrderEvents.TryAdd(order.OrderIdClient, orderCallback) == false)
+            {
+                Log.Error("{0}|" + METHOD_NAME + " ClOrdId({0}) already mapped", order.OrderIdClient);
+                message = "ClientOrderId already mapped";
+                return false;
+            }
+
+            SubmitOrder(ref orderCallback.StructOrder);
+
+            Log.Info("{0}|" + METHOD_NAME + " SubmitOrder Account({1}) Destination({2})", order.OrderIdClient, order.Account, destination);
+            message = "PendingNew";
+            return true;
+        }
+
+        /// <summary>
+        /// Sends a replace for a mapped order under a new client id and returns true with
+        /// "PendingReplace"; a zero price or quantity keeps the order's own. Returns false as
+        /// TryCancelOrder does.
+        /// </summary>
+        public Boolean TryReplaceOrder(Order order, out String message, Decimal newPrice = 0, UInt32 newQuantity = 0)
+        {
+            const String METHOD_NAME = "TryReplaceOrder";
+
+            String clientOrderId = order.OrderIdClient;
+
+            // Find the Order
+            OrderCallback callback;
+            if (_mapOrderEvents.TryGetValue(clientOrderId, out callback) == true)
+            {
+                if (Monitor.TryEnter(callback, LOCK_TIMEOUT) == true)
+                {
+                    try
+                    {
+                        // This check is important
+                        if (_mapOrderEvents.ContainsKey(clientOrderId) == true)
+                        {
+                            // The replace gets its own client id; the old one stays mapped until
+                            // the replace is confirmed.
+                            String newClOrdId = callback.Order.GenerateClientOrderId();
+                            callback.Order.OrderIdClient = newClOrdId;
+                            _mapOrderEvents.TryAdd(newClOrdId, callback);
+
+                            BraveNex.structSTIOrder structOrder = callback.StructOrder;
+                            structOrder.bstrClOrderId = newClOrdId;
+                            structOrder.fLmtPrice = (Double)(newPrice != 0 ? newPrice : callback.Order.Price);
+                            structOrder.nQuantity = (Int32)(newQuantity != 0 ? newQuantity : callback.Order.Quantity);
+
+                            // Replace the order
+                            if (callback.StructOrder.bstrClOrderId != null)
+                            {
+                                ReplaceOrder(ref structOrder, 0, clientOrderId);
+                            }
+                            else
+                            {
+                                ReplaceOrder(ref structOrder, callback.RecordId, null);
+                            }
+
+                            Log.Info("{0}|" + METHOD_NAME + " ReplaceOrder Price({1}) Quantity({2}) NewClOrdId({3})", clientOrderId, structOrder.fLmtPrice, structOrder.nQuantity, newClOrdId);
+                            message = "PendingReplace";
+                            return true;
+                        }
+                    }
+                    finally
+                    {
+                        Monitor.Exit(callback);
+                    }
+                }
+
+                Log.Error("{0}|" + METHOD_NAME + " Couldn't get a lock on order callback", clientOrderId);
+                message = "Couldn't get a lock on order callback";
+            }
+            else
+            {
+                Log.Error("{0}|" + METHOD_NAME + " could not find order ClOrdId({0})", clientOrderId);
+                message = "ClientOrderId not mapped";
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Finds a mapped order by any of its client ids. An order leaves the map once it is
+        /// filled, cancelled, expired or rejected.
+        /// </summary>
+        public Boolean TryGetOrder(String clientOrderId, out Order order)
+        {
+            OrderCallback callback;
+            if (_mapOrderEvents.TryGetValue(clientOrderId, out callback) == true)
+            {
+                order = callback.Order;
+                return true;
+            }
+
+            order = null;
             return false;
         }
 
