@@ -77,7 +77,7 @@ namespace Belrarix.Tests
             var stocks = new ConcurrentDictionary<string, StockSecurity>();
             var data = new LiquidViewDataInterface(stocks);
             StockSecurity stock = stocks[ftse];
-            Assert.Equal(new object[] { MarketMIC.XLON, Currency.GBP, "FTSE100", "Financials", "Banking", "Banks", "GB" + ftse.Substring(1, 10) },
+            Assert.Equal(new object[] { MarketMIC.XLON, Currency.GBP, "FTSE100", "Diversified Banks", "Banks", "Banking", "GB" + ftse.Substring(1, 10) },
                 new object[] { stock.Market, stock.Currency, stock.Index, stock.Sector, stock.IndustryGroup, stock.Industry, stock.ISIN });
             Assert.Equal(new[] { ExchangeMIC.BATE, ExchangeMIC.CHIX, ExchangeMIC.XLON }, stock.Listings.Keys.OrderBy(e => e));
             StockListing xlon = stock.Listings[ExchangeMIC.XLON];

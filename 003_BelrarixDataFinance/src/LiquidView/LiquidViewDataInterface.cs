@@ -204,9 +204,9 @@ namespace Belrarix.Data.Finance.LiquidView
                             {
                                 Currency = currency,
                                 Index = a.IndexId,
-                                Sector = a.IndustryGroupSector,
-                                IndustryGroup = a.IndustryGroup,
-                                Industry = a.Industry,
+                                Sector = a.IndustrySub,
+                                IndustryGroup = a.Industry,
+                                Industry = a.IndustryGroup,
                                 ISIN = a.ISIN,
                             });
                         }
