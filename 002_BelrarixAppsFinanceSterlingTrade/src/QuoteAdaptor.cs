@@ -906,8 +906,6 @@ namespace Belrarix.Apps.Finance.SterlingTrader
 
             if (requestCount == 1)
             {
-                if (this.IsStarted) RegisterQuote(stock);
-
                 if (!_mapSecurities.ContainsKey(stock.Symbol))
                 {
                     if (stock is StockSecurity)
@@ -915,6 +913,8 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                     else if (stock is StockListing)
                         _mapSecurities.TryAdd(stock.Symbol, ((StockListing)stock).Security);
                 }
+
+                if (this.IsStarted) RegisterQuote(stock);
             }
         }
 
