@@ -31,6 +31,8 @@ namespace DravilioLite
             // Fraction
             _dataGrid_Fraction.AutoGenerateColumns = false;
             _dataGrid_Fraction.ItemsSource = _dravilioLoader.FractionView;
+
+            Closed += (sender, e) => _dravilioLoader.Exit();
         }
 
         /// <summary>
@@ -78,6 +80,38 @@ namespace DravilioLite
         }
 
         #region Connection
+        private void ButtonConnectSterling_Click(object sender, RoutedEventArgs e)
+        {
+            _menu_ConnectSterling.IsChecked = true;
+            _menu_ConnectSterling.IsEnabled = false;
+            _menu_ConnectSterlingSimulation.IsEnabled = false;
+
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += ButtonConnectSterling_Worker_DoWork;
+            worker.RunWorkerCompleted += ButtonConnectSterling_Worker_RunWorkerCompleted;
+
+            worker.RunWorkerAsync();
+        }
+
+        private void ButtonConnectSterling_Worker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            e.Result = _dravilioLoader.Connect_Sterling();
+        }
+
+        private void ButtonConnectSterling_Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Cancelled || (bool)e.Result == false)
+            {
+                _statusBar_ConnectionSterling.Background = new SolidColorBrush(Colors.Tomato);
+            }
+            else
+            {
+                _statusBar_ConnectionSterling.Background = new SolidColorBrush(Colors.YellowGreen);
+
+                Connected(true);
+            }
+        }
+
         /// <summary>
         /// Both connect items are disabled before the worker starts, so a second connect cannot
         /// begin while one runs. They stay disabled whatever the result.
@@ -119,6 +153,17 @@ namespace DravilioLite
         #endregion
 
         #region Fraction
+        /// <summary>
+        /// Sorts the pairs with DravilioDataGridSorter; each click on a column turns its direction.
+        /// </summary>
+        private void DataGridFraction_Sorting(object sender, DataGridSortingEventArgs e)
+        {
+            ListSortDirection direction = e.Column.SortDirection == ListSortDirection.Ascending ? ListSortDirection.Descending : ListSortDirection.Ascending;
+            e.Column.SortDirection = direction;
+            _dravilioLoader.FractionView.CustomSort = new DravilioDataGridSorter(direction, e.Column);
+            e.Handled = true;
+        }
+
         private void ButtonFractionAdd_Click(object sender, RoutedEventArgs e)
         {
             // The button stays off until the worker completes, so only one pair is added at a
@@ -173,7 +218,7 @@ namespace DravilioLite
 
         public int Compare(object x, object y)
         {
-            return 0;
+            return Compare((Belrarix.Structure.Finance.Strategies.FractionPrototype.FractionComponent)x, (Belrarix.Structure.Finance.Strategies.FractionPrototype.FractionComponent)y);
         }
 
         public int Compare(Belrarix.Structure.Finance.Strategies.FractionPrototype.FractionComponent x, Belrarix.Structure.Finance.Strategies.FractionPrototype.FractionComponent y)
