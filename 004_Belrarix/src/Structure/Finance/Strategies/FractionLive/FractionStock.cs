@@ -45,6 +45,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
         private Guid _databaseId;
         private FractionManagement _manager;
         private ITradingFeedAdaptor _tradingFeed;
+        private StockSecurity bt;
         private StockListing _listing;
         private Phases _phase;
         private OHLCMinuteBars _bars;
@@ -492,9 +493,9 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                                 }
                                 if (_triggeredUnit2 != null)
                                 {
-                                    // The unit is on the opposite side to the entry. A buy unit
-                                    // closes a short and targets the upper band, and a sell unit
-                                    // closes a long and targets the lower band.
+                                    // The unit exits on the opposite side to the entry, but
+                                    // IsBuy is its position's side: a long sells at the upper
+                                    // band, and a short buys back at the lower band.
                                     if (_triggeredUnit2.IsBuy) // opposite sided!
                                         _triggeredUnit2.ExitTarget = high;
                                     else

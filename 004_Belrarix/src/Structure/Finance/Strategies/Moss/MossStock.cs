@@ -58,6 +58,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
 
         private MossManagement _manager;
         private ITradingFeedAdaptor _tradingFeed;
+        private StockSecurity _security;
         private StockListing _listing;
         private object _lock = new object();
         private Phases _phase;
