@@ -22,6 +22,7 @@ namespace Belrarix.Tests
     /// interop's event providers and sink helpers. The terminal sends in order on one thread, so
     /// a later event shows that the earlier ones are done.
     /// </summary>
+    [Collection("Sterling Trader terminal")]
     public class SterlingTraderTests : IDisposable, IMarketUpdateBid, IMarketUpdateAsk, IMarketUpdateLast, IMarketUpdatePhase
     {
         private readonly QuoteAdaptor _quotes = new QuoteAdaptor("SterlingTrader");
