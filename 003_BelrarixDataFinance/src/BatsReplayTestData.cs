@@ -305,6 +305,7 @@ namespace Belrarix.Data.Finance
             AddStock("CPIl");
             AddStock("CPPl");
             AddStock("CPRl");
+            AddStock("CPWl");
             AddStock("CRDAl");
             AddStock("CSCGl");
             AddStock("CSRl");

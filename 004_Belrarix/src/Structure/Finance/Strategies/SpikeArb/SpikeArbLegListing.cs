@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Belrarix.Feeds.Finance.Trading;
+using Belrarix.Objects.Finance.Assets.Stock;
 using Belrarix.Objects.Finance.Orders;
 using NLog;
 
@@ -44,7 +45,7 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb
         /// <summary>
         /// The stock is listed on this venue and the venue is switched on.
         /// </summary>
-        public bool IsLegEnabled { get { return _listing.Listing != null && _listing.IsEnabled; } }
+        public bool IsLegEnabled { get { return _leg.Manager.GetListing(_listing) != null && _listing.IsEnabled; } }
 
         /// <summary>
         /// The venue's switch.
@@ -108,7 +109,8 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb
         /// </summary>
         private Order Enter(bool isBuy, double touch, double price, uint quantity)
         {
-            var order = new Order(null, _listing.Listing, isBuy, _listing.Listing.TickSize.Round(price), quantity, Order.OrderType.Limit, Order.TimeInForce.Day);
+            StockListing listing = _leg.Manager.GetListing(_listing);
+            var order = new Order(null, listing, isBuy, listing.TickSize.Round(price), quantity, Order.OrderType.Limit, Order.TimeInForce.Day);
             _entries[order] = new Entry { Touch = touch };
             string message;
             if (_leg.Manager.Manager.TradingFeed.TrySubmitOrder(order, this, out message))

@@ -42,7 +42,7 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb
 
         /// <summary>
         /// The primary listing is the stock's first by priority off Chi-X and BATS; a venue the
-        /// stock is not listed on holds no listing. The collars start disabled, paused and unset.
+        /// stock is not yet listed on holds no listing. The collars start disabled, paused and unset.
         /// </summary>
         public SpikeArbStock(SpikeArbManagement manager, int id, StockSecurity stock)
             : base(stock)
@@ -50,8 +50,7 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb
             Manager = manager;
             Id = id;
             Stock = stock;
-            ListingPrimary = new SpikeArbStockListing(stock.Listings.Values.Where(l => l.Exchange != ExchangeMIC.CHIX && l.Exchange != ExchangeMIC.BATE)
-                .OrderBy(l => l.Priority).FirstOrDefault());
+            ListingPrimary = new SpikeArbStockListing(FindPrimary());
             ListingChix = new SpikeArbStockListing(stock.Listings.GetValueOrDefault(ExchangeMIC.CHIX));
             ListingBats = new SpikeArbStockListing(stock.Listings.GetValueOrDefault(ExchangeMIC.BATE));
             Collar1 = new SpikeArbLeg(this, SpikeArbCollar.Main, 0, 0, 0);
@@ -109,6 +108,18 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb
 
         #region Internal Methods
         /// <summary>
+        /// The listing a venue quotes on: the one it was built with, else the stock's listing
+        /// there now (a stock listed after it was added).
+        /// </summary>
+        internal StockListing GetListing(SpikeArbStockListing venue)
+        {
+            if (venue.Listing != null) return venue.Listing;
+            if (venue == ListingChix) return Stock.Listings.GetValueOrDefault(ExchangeMIC.CHIX);
+            if (venue == ListingBats) return Stock.Listings.GetValueOrDefault(ExchangeMIC.BATE);
+            return FindPrimary();
+        }
+
+        /// <summary>
         /// A new band cancels the collar's orders; the collar then quotes from the next price if
         /// enabled, and a stopped stock quotes again.
         /// </summary>
@@ -125,6 +136,17 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb
         internal void StopStrategy()
         {
             foreach (SpikeArbLeg leg in _collars) leg.IsPaused = true;
+        }
+        #endregion
+
+        #region Private Methods
+        /// <summary>
+        /// The stock's first listing by priority off Chi-X and BATS.
+        /// </summary>
+        private StockListing FindPrimary()
+        {
+            return Stock.Listings.Where(p => p.Key != ExchangeMIC.CHIX && p.Key != ExchangeMIC.BATE)
+                .OrderBy(p => p.Value.Priority).Select(p => p.Value).FirstOrDefault();
         }
         #endregion
 
