@@ -58,9 +58,7 @@ namespace Belrarix.Tests
 
         private static string Next(BlockingCollection<string> updates)
         {
-            string update;
-            if (!updates.TryTake(out update, TimeSpan.FromSeconds(5))) throw new TimeoutException("no update");
-            return update;
+            return updates.Wait("no update");
         }
 
         private static StockListing Listing(string symbol)

@@ -19,9 +19,7 @@ namespace Belrarix.Tests
 
         public Order.Status Next()
         {
-            Tuple<Order, Order.Status> update;
-            if (!_updates.TryTake(out update, TimeSpan.FromSeconds(5))) throw new TimeoutException("no order update");
-            return update.Item2;
+            return _updates.Wait("no order update").Item2;
         }
     }
 }

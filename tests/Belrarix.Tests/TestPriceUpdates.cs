@@ -30,9 +30,7 @@ namespace Belrarix.Tests
 
         public PriceVolume Next()
         {
-            KeyValuePair<IStock, PriceVolume> update;
-            if (!_updates.TryTake(out update, TimeSpan.FromSeconds(5))) throw new TimeoutException("no price update");
-            return update.Value;
+            return _updates.Wait("no price update").Value;
         }
 
         /// <summary>
