@@ -28,7 +28,7 @@ namespace Belrarix.Tests
         /// </summary>
         private static int AddTick(LiquidViewLinqDataContext linq, string name, bool isDynamic, params decimal[] limitsAndTicks)
         {
-            int id = linq.ExecuteQuery<int>("INSERT INTO dbo.TickSizes (TickSizeName, ExchangeMIC, IsDynamic) VALUES ({0}, 'XLON', CAST({1} AS boolean)) RETURNING TickSizeId", name, isDynamic).Single();
+            int id = linq.ExecuteQuery<int>("INSERT INTO dbo.TickSizes (TickSizeName, ExchangeMIC, IsDynamic) VALUES ({0}, {1}, CAST({2} AS boolean)) RETURNING TickSizeId", name, "XLON", isDynamic).Single();
             for (int i = 0; i < limitsAndTicks.Length; i += 2)
                 linq.ExecuteCommand("INSERT INTO dbo.TickSizeValues (TickSizeId, LowerPriceLimit, TickValue) VALUES ({0}, {1}, {2})", id, limitsAndTicks[i], limitsAndTicks[i + 1]);
             return id;
@@ -37,20 +37,22 @@ namespace Belrarix.Tests
         private static void AddStock(LiquidViewLinqDataContext linq, int id, string symbol, string currency, string index)
         {
             linq.ExecuteCommand("INSERT INTO dbo.ViewInstrumentsStocks (InstrumentId, AssetId, Symbol, Name, MarketMIC, ISIN, SettlementDays, IndexId, IndustrySubId, Currency, SterlingTrader," +
-                " IndustrySub, Industry, IndustryGroup, IndustryGroupSector) VALUES ({0}, {0}, {1}, {1}, 'XLON', {2}, 3, {3}, 1, {4}, {1}, 'Diversified Banks', 'Banks', 'Banking', 'Financials')",
-                id, symbol, "GB" + symbol.Substring(1, 10), index, currency);
+                " IndustrySub, Industry, IndustryGroup, IndustryGroupSector) VALUES ({0}, {0}, {1}, {1}, {5}, {2}, {6}, {3}, {7}, {4}, {1}, {8}, {9}, {10}, {11})",
+                id, symbol, "GB" + symbol.Substring(1, 10), index, currency, "XLON", 3, 1, "Diversified Banks", "Banks", "Banking", "Financials");
         }
 
         private static void AddListing(LiquidViewLinqDataContext linq, int id, int stockId, string symbol, string exchange, int tickSizeId)
         {
             linq.ExecuteCommand("INSERT INTO dbo.ViewInstrumentsStocksListings (ListingId, StockId, InstrumentId, ExchangeMIC, ListingCurrency, TickSizeId, LocalSymbol, BloombergListing," +
-                " ReutersListing, SettlementDays, SecurityCurrency, Symbol, SterlingTrader, IndexId, IndustrySubId, MarketMIC) VALUES ({0}, {1}, {1}, {2}, 'GBX', {3}, {4}, {5}, {6}, 3, 'GBX', {4}, {4}, 'X', 1, 'XLON')",
-                id, stockId, exchange, tickSizeId, symbol, symbol + " " + exchange, symbol + "." + exchange);
+                " ReutersListing, SettlementDays, SecurityCurrency, Symbol, SterlingTrader, IndexId, IndustrySubId, MarketMIC) VALUES ({0}, {1}, {1}, {2}, {7}, {3}, {4}, {5}, {6}, {8}, {7}, {4}, {4}, {9}, {10}, {11})",
+                id, stockId, exchange, tickSizeId, symbol, symbol + " " + exchange, symbol + "." + exchange, "GBX", 3, "X", 1, "XLON");
         }
 
         private static void AddSettings(LiquidViewLinqDataContext linq, int stockId)
         {
-            linq.ExecuteCommand("INSERT INTO dbo.StrategySettingsSpikeArb VALUES ({0}, true, true, false, true, 1.5, 20000, 0.1, false, 2.5, 30000, 0.2, true, 3.5, 40000, 0.3, false, 4.5, 50000, 0.4)", stockId);
+            linq.ExecuteCommand("INSERT INTO dbo.StrategySettingsSpikeArb VALUES ({0}, CAST({1} AS boolean), CAST({2} AS boolean), CAST({3} AS boolean), CAST({4} AS boolean), {5}, {6}, {7}," +
+                " CAST({8} AS boolean), {9}, {10}, {11}, CAST({12} AS boolean), {13}, {14}, {15}, CAST({16} AS boolean), {17}, {18}, {19})",
+                stockId, true, true, false, true, 1.5m, 20000, 0.1m, false, 2.5m, 30000, 0.2m, true, 3.5m, 40000, 0.3m, false, 4.5m, 50000, 0.4m);
         }
 
         [Fact]
