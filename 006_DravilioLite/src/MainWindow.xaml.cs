@@ -36,7 +36,8 @@ namespace DravilioLite
         }
 
         /// <summary>
-        /// Adding pairs is enabled only once a connect succeeds. Passing false changes nothing.
+        /// Adding pairs is enabled only once a connect succeeds with a Fraction manager, which the
+        /// live Sterling mode does not make. Passing false changes nothing.
         /// </summary>
         private void Connected(bool isEnabled)
         {
@@ -45,7 +46,7 @@ namespace DravilioLite
                 _dravilioLoader.TradingFeed.OnTradingFeedShutdown += OnFeedShutdown;
                 _dravilioLoader.MarketFeed.OnMarketFeedShutdown += OnFeedShutdown;
 
-                _button_FractionAdd.IsEnabled = true;
+                _button_FractionAdd.IsEnabled = _dravilioLoader.Fraction != null;
             }
         }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Linq;
+using System.Resources;
 using Belrarix.Apps.Finance.SterlingTrader;
 using Belrarix.Feeds.Finance.Simulators;
 using Belrarix.Interop.SterlingTrader;
@@ -50,6 +52,16 @@ namespace Belrarix.Tests
             Assert.True(loader.IsSterlingTraderToggleOn);
             loader.MarketFeed.Stop();
             loader.TradingFeed.Stop();
+        }
+
+        /// <summary>
+        /// App.xaml's StartupUri, MainWindow.xaml, is looked up from the application's root.
+        /// </summary>
+        [Fact]
+        public void StartupWindowIsCompiledWhereStartupUriPoints()
+        {
+            using var reader = new ResourceReader(typeof(DravilioLoader).Assembly.GetManifestResourceStream("DravilioLite.g.resources"));
+            Assert.Contains("mainwindow.baml", reader.Cast<DictionaryEntry>().Select(entry => (string)entry.Key));
         }
     }
 }

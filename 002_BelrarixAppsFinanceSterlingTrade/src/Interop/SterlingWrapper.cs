@@ -32,8 +32,9 @@ namespace Belrarix.Interop.SterlingTrader
 
         /// <summary>
         /// Detaching the last event of an object releases its connection point with
-        /// Marshal.ReleaseComObject, which throws where there is no COM; by then every event is
-        /// detached, so the caller goes on.
+        /// Marshal.ReleaseComObject, which throws where there is no COM, or for an object that is
+        /// not a COM object (the terminal's stand-in) on Windows; by then every event is detached,
+        /// so the caller goes on.
         /// </summary>
         internal static void DetachEvents(Action detach)
         {
@@ -41,7 +42,7 @@ namespace Belrarix.Interop.SterlingTrader
             {
                 detach();
             }
-            catch (PlatformNotSupportedException e)
+            catch (Exception e) when (e is PlatformNotSupportedException || e is ArgumentException)
             {
                 Log.Debug(e, "Connection point not released");
             }
