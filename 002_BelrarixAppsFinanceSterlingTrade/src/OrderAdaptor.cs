@@ -353,8 +353,9 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         }
 
         /// <summary>
-        /// Finds a mapped order by any of its client ids. An order leaves the map once it is
-        /// filled, cancelled, expired or rejected.
+        /// Finds a mapped order by any of its client ids. A fill unmaps the id it came under and
+        /// the one before it; a cancel or an expiry only the id it came under, so the id from
+        /// before a cancel still finds the order; a reject the order's current id.
         /// </summary>
         public Boolean TryGetOrder(String clientOrderId, out Order order)
         {

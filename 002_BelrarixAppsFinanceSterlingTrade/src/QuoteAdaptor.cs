@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using Belrarix.Toolbox.Collections;
 using Belrarix.Toolbox.Diagnostics;
 using Belrarix.Feeds;
 using Belrarix.Feeds.Finance.MarketData;
@@ -217,7 +218,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                             // empty list is added and nobody is notified.
                             _mapPhaseRequests.AddOrUpdate(security, new List<IMarketUpdatePhase>(), (key, list) => 
                             { 
-                                list.ForEach(callback => callback.OnPhaseChange(security)); 
+                                list.Snapshot().ForEach(callback => callback.OnPhaseChange(security)); 
                                 return list; 
                             });
                         }
@@ -233,7 +234,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
 
                             _mapPhaseRequests.AddOrUpdate(security, new List<IMarketUpdatePhase>(), (key, list) =>
                             {
-                                list.ForEach(callback => callback.OnPhaseChange(security));
+                                list.Snapshot().ForEach(callback => callback.OnPhaseChange(security));
                                 return list;
                             });
                         }
@@ -255,7 +256,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                             // so a callback reading security.Prices still sees the previous ask.
                             _mapAskRequests.AddOrUpdate(security, new List<IMarketUpdateAsk>(), (key, list) => 
                             { 
-                                list.ForEach(callback => callback.OnPriceAsk(key, ask)); 
+                                list.Snapshot().ForEach(callback => callback.OnPriceAsk(key, ask)); 
                                 return list; 
                             });
 
@@ -271,7 +272,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
 
                             _mapBidRequests.AddOrUpdate(security, new List<IMarketUpdateBid>(), (key, list) => 
                             { 
-                                list.ForEach(callback => callback.OnPriceBid(key, bid)); 
+                                list.Snapshot().ForEach(callback => callback.OnPriceBid(key, bid)); 
                                 return list; 
                             });
 
@@ -293,7 +294,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
 
                     _mapLastRequests.AddOrUpdate(security, new List<IMarketUpdateLast>(), (key, list) => 
                     { 
-                        list.ForEach(callback => callback.OnPriceLast(key, last)); 
+                        list.Snapshot().ForEach(callback => callback.OnPriceLast(key, last)); 
                         return list; 
                     });
 
@@ -417,7 +418,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             }, 
             (key, list) => 
             { 
-                if (!list.Contains(callback)) 
+                lock (list) if (!list.Contains(callback)) 
                 { 
                     list.Add(callback);
 
@@ -488,7 +489,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             },
             (key, list) =>
             {
-                if (!list.Contains(callback))
+                lock (list) if (!list.Contains(callback))
                 {
                     list.Add(callback);
 
@@ -555,7 +556,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             },
             (key, list) =>
             {
-                if (!list.Contains(callback))
+                lock (list) if (!list.Contains(callback))
                 {
                     list.Add(callback);
 
@@ -622,7 +623,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             },
             (key, list) =>
             {
-                if (!list.Contains(callback))
+                lock (list) if (!list.Contains(callback))
                 {
                     list.Add(callback);
 
@@ -688,7 +689,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             },
             (key, list) =>
             {
-                if (list.Contains(callback))
+                lock (list) if (list.Contains(callback))
                 {
                     this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol =>
                     {
@@ -745,7 +746,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             },
             (key, list) =>
             {
-                if (list.Contains(callback))
+                lock (list) if (list.Contains(callback))
                 {
                     this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol =>
                     {
@@ -800,7 +801,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             },
             (key, list) =>
             {
-                if (list.Contains(callback))
+                lock (list) if (list.Contains(callback))
                 {
                     this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol =>
                     {
@@ -855,7 +856,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             },
             (key, list) =>
             {
-                if (list.Contains(callback))
+                lock (list) if (list.Contains(callback))
                 {
                     this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol =>
                     {

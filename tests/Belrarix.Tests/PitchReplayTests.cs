@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -11,6 +12,33 @@ using Xunit;
 
 namespace Belrarix.Tests
 {
+    /// <summary>
+    /// Replays PITCH lines through the adaptor from a gzip file, as a user runs a replay.
+    /// </summary>
+    public static class PitchFile
+    {
+        public static void Replay(PitchFileMarketFeedAdaptor adaptor, params string[] lines)
+        {
+            var file = new FileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".gz"));
+            using (var gzip = new GZipStream(file.Create(), CompressionMode.Compress))
+            {
+                byte[] text = Encoding.ASCII.GetBytes(string.Join("\n", lines) + "\n");
+                gzip.Write(text, 0, text.Length);
+            }
+            Assert.True(adaptor.Start());
+            adaptor.ProcessFile(file);
+            file.Delete();
+        }
+
+        /// <summary>
+        /// A trade (P) line of 100 shares of symbol at price, at the time of day.
+        /// </summary>
+        public static string Trade(TimeSpan time, string symbol, double price)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "S{0:D8}P000000000000B000100{1,-6}{2:D10}000000000000", (long)time.TotalMilliseconds, symbol, (long)Math.Round(price * 10000));
+        }
+    }
+
     public class PitchReplayTests
     {
         [Fact]
@@ -31,14 +59,6 @@ namespace Belrarix.Tests
                 "S28800900P000000000000B000500BBB   0000201000000000000011",
                 "S28801000e0000000000040000000300000000000012",
             };
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(folder);
-            var file = new FileInfo(Path.Combine(folder, "pitch.gz"));
-            using (var gzip = new GZipStream(file.Create(), CompressionMode.Compress))
-            {
-                byte[] text = Encoding.ASCII.GetBytes(string.Join("\n", lines) + "\n");
-                gzip.Write(text, 0, text.Length);
-            }
             var aaa = new StockSecurity("AAA", MarketMIC.XLON);
             var bbb = new StockSecurity("BBB", MarketMIC.XLON);
             var ccc = new StockSecurity("CCC", MarketMIC.XLON);
@@ -51,10 +71,8 @@ namespace Belrarix.Tests
                 adaptor.SubscribeLast(stock, updates);
             }
 
-            Assert.True(adaptor.Start());
-            adaptor.ProcessFile(file);
+            PitchFile.Replay(adaptor, lines);
             adaptor.Stop();
-            Directory.Delete(folder, true);
 
             Assert.Equal(new[]
             {

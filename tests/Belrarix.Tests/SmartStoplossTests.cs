@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Threading;
+using Belrarix.Feeds.Finance.Bats.Adaptors;
 using Belrarix.Feeds.Finance.Simulators;
 using Belrarix.Objects.Finance.Assets;
 using Belrarix.Objects.Finance.Assets.Stock;
@@ -14,8 +16,8 @@ using Xunit;
 namespace Belrarix.Tests
 {
     /// <summary>
-    /// Each price is sent only while no fill is being reported on that stock: the stock drops a
-    /// contended tick with Debug.Fail, which ends a debug test run.
+    /// The push feed's prices are sent only while no fill is being reported on that stock, since
+    /// the stock drops a contended tick.
     /// </summary>
     public class SmartStoplossTests : ISmartStoplossCallback
     {
@@ -51,6 +53,35 @@ namespace Belrarix.Tests
             Assert.False(stoploss.ExitOrder.IsBuy);
             Assert.Equal(Order.OrderType.Market, stoploss.ExitOrder.Type);
             Assert.True(SpinWait.SpinUntil(() => feed.Bids.IsEmpty && feed.Asks.IsEmpty && feed.Lasts.IsEmpty, 5000));
+        }
+
+        /// <summary>
+        /// Long stoplosses on four stocks of a PITCH replay, with TradingSimulator: each stop comes
+        /// amid a run of trades, so the exit's fill, and the unsubscribes that complete it, come on
+        /// the simulator's threads while the replay goes on. Another subscriber still gets every
+        /// trade and each close.
+        /// </summary>
+        [Fact]
+        public void StoplossesCompleteWhileTheReplayGoesOn()
+        {
+            var replay = new PitchFileMarketFeedAdaptor();
+            var manager = new SmartStoplossManagement(replay, new TradingSimulator());
+            var updates = new TestPriceUpdates();
+            string[] symbols = { "VOD", "BP", "RIO", "AZN" };
+            foreach (string symbol in symbols)
+            {
+                StockListing listing = NewListing(symbol);
+                manager.CreateSmartStoploss(new Strategy(listing.Security), this, "ACC1", listing, true, 110, 95, 300);
+                replay.SubscribeLast(listing.Security, updates);
+            }
+
+            string[] trades = Enumerable.Range(0, 8000).Select(i => PitchFile.Trade(TimeSpan.FromHours(9).Add(TimeSpan.FromMilliseconds(i)), symbols[i % 4], i % 1001 == 100 ? 95 : 100)).ToArray();
+            PitchFile.Replay(replay, trades);
+            replay.Stop();
+
+            string[] events = Enumerable.Range(0, 8).Select(i => Next()).ToArray();
+            Assert.Equal(new[] { 4, 4 }, new[] { events.Count(e => e == "fill 300@95"), events.Count(e => e == "complete") });
+            Assert.Equal(trades.Length + symbols.Length, updates.Count);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Threading;
 using Belrarix.Apps.Finance.SterlingTrader;
 using Belrarix.Feeds.Finance.MarketData;
+using Belrarix.Feeds.Finance.Simulators;
 using Belrarix.Interop.SterlingTrader;
 using Belrarix.Objects.Finance.Assets;
 using Belrarix.Objects.Finance.Assets.Stock;
@@ -12,6 +13,8 @@ using Belrarix.Objects.Finance.Markets;
 using Belrarix.Objects.Finance.Orders;
 using Belrarix.Objects.Finance.Phases;
 using Belrarix.Objects.Finance.Prices;
+using Belrarix.Structure.Finance.Strategies;
+using Belrarix.Structure.Finance.Strategies.SmartStoploss;
 using BraveNex;
 using Xunit;
 
@@ -23,7 +26,7 @@ namespace Belrarix.Tests
     /// a later event shows that the earlier ones are done.
     /// </summary>
     [Collection("Sterling Trader terminal")]
-    public class SterlingTraderTests : IDisposable, IMarketUpdateBid, IMarketUpdateAsk, IMarketUpdateLast, IMarketUpdatePhase
+    public class SterlingTraderTests : IDisposable, IMarketUpdateBid, IMarketUpdateAsk, IMarketUpdateLast, IMarketUpdatePhase, ISmartStoplossCallback
     {
         private readonly QuoteAdaptor _quotes = new QuoteAdaptor("SterlingTrader");
         private readonly OrderAdaptor _orders = new OrderAdaptor("SterlingTrader");
@@ -50,6 +53,9 @@ namespace Belrarix.Tests
         void IMarketUpdateAsk.OnPriceAsk(IStock stock, PriceVolume ask) { _updates.Add(Format("ask {0}@{1}", ask.Volume, ask.Price)); }
         void IMarketUpdateLast.OnPriceLast(IStock stock, PriceVolume last) { _updates.Add(Format("last {0}@{1}", last.Volume, last.Price)); }
         void IMarketUpdatePhase.OnPhaseChange(IStock stock) { _updates.Add("phase " + stock.Phase); }
+        string ISmartStoplossCallback.Id { get { return "SterlingTraderTests"; } }
+        void ISmartStoplossCallback.OnSmartStoplossComplete(SmartStoplossOrder order) { _updates.Add("complete"); }
+        void ISmartStoplossCallback.OnSmartStoplossFill(SmartStoplossOrder order) { }
 
         private static string Format(string format, params object[] values)
         {
@@ -85,6 +91,32 @@ namespace Belrarix.Tests
             Assert.Equal(10.05, stock.Prices.Last.Price);
             Assert.Equal(50UL, stock.Prices.OHLC.Volume);
             Assert.Equal(10.05, stock.Prices.VWAP);
+        }
+
+        /// <summary>
+        /// Stoplosses on four stocks with TradingSimulator: each completes, and unsubscribes, on the
+        /// simulator's threads while the terminal goes on quoting its stock. Another subscriber
+        /// still gets every trade.
+        /// </summary>
+        [Fact]
+        public void StoplossesCompleteWhileTheTerminalGoesOnQuoting()
+        {
+            var manager = new SmartStoplossManagement(_quotes, new TradingSimulator());
+            var lasts = new TestPriceUpdates();
+            string[] symbols = { "STQ5.LN", "STQ6.LN", "STQ7.LN", "STQ8.LN" };
+            foreach (string symbol in symbols)
+            {
+                StockListing listing = Listing(symbol);
+                manager.CreateSmartStoploss(new Strategy(listing.Security), this, "ACC1", listing, true, 110, 95, 300);
+                _quotes.SubscribeLast(listing.Security, lasts);
+            }
+
+            for (int i = 0; i < 4000; i++)
+            {
+                SterlingTerminal.SendQuote(symbols[i % 4] + " LSE 99 100 LSE 101 100 " + (i % 901 == 100 ? 95 : 100) + " 10");
+            }
+            Assert.Equal(new[] { "complete", "complete", "complete", "complete" }, new[] { Next(_updates), Next(_updates), Next(_updates), Next(_updates) });
+            Assert.True(SpinWait.SpinUntil(() => lasts.Count == 4000, 5000));
         }
 
         [Fact]

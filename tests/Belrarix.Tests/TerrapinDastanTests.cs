@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using Belrarix.Feeds.Finance.Bats.Adaptors;
 using Belrarix.Feeds.Finance.MarketData;
 using Belrarix.Feeds.Finance.Simulators;
 using Belrarix.Feeds.Finance.Trading;
@@ -22,10 +23,10 @@ namespace Belrarix.Tests
     {
         private static readonly DateTime Day = new DateTime(2024, 3, 4);
 
-        private static StockSecurity NewSecurity()
+        private static StockSecurity NewSecurity(string symbol = "ISYS.LN")
         {
             // GBX, the default currency: prices in pence, values in pounds.
-            var security = new StockSecurity("ISYS.LN", MarketMIC.XLON);
+            var security = new StockSecurity(symbol, MarketMIC.XLON);
             security.Listings[ExchangeMIC.XLON] = new StockListing(security, ExchangeMIC.XLON, TickStatic.Default(), 1);
             return security;
         }
@@ -66,6 +67,30 @@ namespace Belrarix.Tests
             BreakOutAndExit(stock, security, () => stock.Phase.ToString(), manager.ViewUnitSummary, TerrapinManagement.TIME_EXIT_ALL);
         }
 
+        /// <summary>
+        /// The same breakout and exit as trades in a replayed PITCH file, with TradingSimulator, as
+        /// DravilioApp joins them: the new unit's summary subscribes to the stock's last prices
+        /// while the replay is handing the breakout to the stock.
+        /// </summary>
+        [Fact]
+        public void TerrapinOnThePitchReplayEntersAndExits()
+        {
+            var replay = new PitchFileMarketFeedAdaptor();
+            var manager = new TerrapinManagement(replay, new TradingSimulator());
+            manager.ViewUnitSummary = new ConcurrentObservableDictionary<Strategy, StrategyUnitSummary>();
+            TerrapinStock stock = manager.AddOrUpdate(Guid.NewGuid(), NewSecurity("ISYS"), "ACC1", 1000, 2, 2, 2, 2);
+            stock.IsEnabled = true;
+
+            double[] prices = { 100, 101, 100.5, 102, 103 };
+            TimeSpan[] times = { TimeSpan.FromHours(9), new TimeSpan(9, 5, 0), new TimeSpan(9, 10, 0), new TimeSpan(9, 10, 30), TerrapinManagement.TIME_EXIT_ALL };
+            PitchFile.Replay(replay, times.Select((time, i) => PitchFile.Trade(time, "ISYS", prices[i])).ToArray());
+            replay.Stop();
+
+            StrategyUnitSummary summary = manager.ViewUnitSummary.Values.Single();
+            Assert.True(SpinWait.SpinUntil(() => summary.RealPL != 0 && summary.Position == 0, 5000));
+            Assert.Equal(-19.6, summary.RealPL, 9);
+        }
+
         [Fact]
         public void DastanUnitEntersOnBreakoutAndExitsAtExitTime()
         {
@@ -79,11 +104,14 @@ namespace Belrarix.Tests
         }
 
         /// <summary>
-        /// A trading feed that fills half of the first order, then refuses every order.
+        /// A trading feed that fills its orders before the one numbered halfFilled, half of that
+        /// one, then refuses every order.
         /// </summary>
         private class HalfFillFeed : ITradingFeedAdaptor
         {
+            private readonly int _halfFilled;
             private int _submits;
+            public HalfFillFeed(int halfFilled) { _halfFilled = halfFilled; }
             public event Action OnTradingFeedShutdown;
             public string FeedName { get { return "HalfFill"; } }
             public bool IsStarted { get { return true; } }
@@ -97,8 +125,9 @@ namespace Belrarix.Tests
             public bool TrySubmitOrder(Order order, IOrderEvent callback, out string message)
             {
                 message = "Refused";
-                if (Interlocked.Increment(ref _submits) > 1) return false;
-                order.QuantityFilled = order.Quantity / 2;
+                int submit = Interlocked.Increment(ref _submits);
+                if (submit > _halfFilled) return false;
+                order.QuantityFilled = submit < _halfFilled ? order.Quantity : order.Quantity / 2;
                 order.PriceAverage = order.Price;
                 ThreadPool.QueueUserWorkItem(state => callback.OrderUpdate(order, Order.Status.Canceled));
                 return true;
@@ -108,7 +137,7 @@ namespace Belrarix.Tests
         [Fact]
         public void PartlyFilledEntryKeepsTheFilledQuantity()
         {
-            var feed = new HalfFillFeed();
+            var feed = new HalfFillFeed(1);
             var manager = new DastanManagement(new RandomMarketSimulator(), feed);
             manager.ViewUnitSummary = new ConcurrentObservableDictionary<Strategy, StrategyUnitSummary>();
             DastanStock stock = manager.AddOrUpdate(Guid.NewGuid(), NewSecurity(), "ACC1", 1000, 2, 2, 2, 2);
@@ -121,6 +150,33 @@ namespace Belrarix.Tests
             Assert.Equal(490, summary.Position);
             Assert.Equal(490u, unit.Quantity);
             Assert.Equal(490u, unit.Remaining);
+        }
+
+        /// <summary>
+        /// The entry fills and half of the exit does: what was not sold stays in Remaining. The
+        /// stocks take a first price, so that they have bars when the failed exit disables them.
+        /// </summary>
+        [Fact]
+        public void PartlyFilledExitKeepsTheUnsoldQuantity()
+        {
+            StockSecurity security = NewSecurity();
+            var first = new PriceVolume(PriceVolume.PriceType.Last, 100, 100, Day.AddHours(9));
+            var dastanFeed = new HalfFillFeed(2);
+            DastanStock dastanStock = new DastanManagement(new RandomMarketSimulator(), dastanFeed).AddOrUpdate(Guid.NewGuid(), security, "ACC1", 1000, 2, 2, 2, 2);
+            dastanStock.OnPriceLast(security, first);
+            var dastan = new DastanUnit(dastanStock, dastanFeed, dastanStock, true, 102, 100, 980);
+            var terrapinFeed = new HalfFillFeed(2);
+            TerrapinStock terrapinStock = new TerrapinManagement(new RandomMarketSimulator(), terrapinFeed).AddOrUpdate(Guid.NewGuid(), security, "ACC1", 1000, 2, 2, 2, 2);
+            terrapinStock.OnPriceLast(security, first);
+            var terrapin = new TerrapinUnit(terrapinStock, terrapinFeed, terrapinStock, true, 102, 100, 980);
+
+            dastan.EnterUnit(Day.AddHours(9));
+            terrapin.EnterUnit(Day.AddHours(9));
+            Assert.True(SpinWait.SpinUntil(() => dastan.EntryActual != 0 && terrapin.EntryActual != 0, 5000));
+            dastan.ExitUnit(Day.AddHours(10));
+            terrapin.ExitUnit(Day.AddHours(10));
+            Assert.True(SpinWait.SpinUntil(() => dastanStock.Phase.ToString() == "FillFailure" && terrapinStock.Phase.ToString() == "FillFailure", 5000));
+            Assert.Equal(new[] { 490u, 490u }, new[] { dastan.Remaining, terrapin.Remaining });
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Belrarix.Feeds.Finance.MarketData;
 using Belrarix.Objects.Finance.Assets.Stock;
+using Belrarix.Toolbox.Collections;
 using System.Threading;
 
 namespace Belrarix.Feeds.Finance.Simulators
@@ -121,17 +122,17 @@ namespace Belrarix.Feeds.Finance.Simulators
                 List<IMarketUpdateBid> bids;
                 if (_mapBidRequests.TryGetValue(stock, out bids))
                 {
-                    bids.ForEach(callback => callback.OnPriceBid(stock, stock.Prices.Bid));
+                    bids.Snapshot().ForEach(callback => callback.OnPriceBid(stock, stock.Prices.Bid));
                 }
                 List<IMarketUpdateAsk> asks;
                 if (_mapAskRequests.TryGetValue(stock, out asks))
                 {
-                    asks.ForEach(callback => callback.OnPriceAsk(stock, stock.Prices.Ask));
+                    asks.Snapshot().ForEach(callback => callback.OnPriceAsk(stock, stock.Prices.Ask));
                 }
                 List<IMarketUpdateLast> lasts;
                 if (_mapLastRequests.TryGetValue(stock, out lasts))
                 {
-                    lasts.ForEach(callback => callback.OnPriceLast(stock, stock.Prices.Last));
+                    lasts.Snapshot().ForEach(callback => callback.OnPriceLast(stock, stock.Prices.Last));
                 }
             }
         }
@@ -183,7 +184,7 @@ namespace Belrarix.Feeds.Finance.Simulators
             delegate (IStock key, List<IMarketUpdateBid> list)
             {
                 // Re-subscribing the same callback leaves both the list and the count unchanged.
-                if (!list.Contains(callback))
+                lock (list) if (!list.Contains(callback))
                 {
                     //Update the count:
                     _mapSecuritiesCount.AddOrUpdate(stock,
@@ -236,7 +237,7 @@ namespace Belrarix.Feeds.Finance.Simulators
             delegate (IStock key, List<IMarketUpdateAsk> list)
             {
                 // Same duplicate guard as the bid path. Only new callbacks raise the count.
-                if (!list.Contains(callback))
+                lock (list) if (!list.Contains(callback))
                 {
                     //Update the count:
                     _mapSecuritiesCount.AddOrUpdate(stock,
@@ -286,7 +287,7 @@ namespace Belrarix.Feeds.Finance.Simulators
             delegate (IStock key, List<IMarketUpdateLast> list)
             {
                 // A callback already in the list does not add to the count again.
-                if (!list.Contains(callback))
+                lock (list) if (!list.Contains(callback))
                 {
                     //Update the count:
                     _mapSecuritiesCount.AddOrUpdate(stock,
@@ -336,7 +337,7 @@ namespace Belrarix.Feeds.Finance.Simulators
             delegate (IStock key, List<IMarketUpdatePhase> list)
             {
                 // A duplicate phase callback changes nothing.
-                if (!list.Contains(callback))
+                lock (list) if (!list.Contains(callback))
                 {
                     //Update the count:
                     _mapSecuritiesCount.AddOrUpdate(stock,
@@ -393,7 +394,7 @@ namespace Belrarix.Feeds.Finance.Simulators
             {
                 // The count is decremented only when the callback was really registered, so
                 // unknown callbacks cannot push it down.
-                if (list.Contains(callback))
+                lock (list) if (list.Contains(callback))
                 {
                     //Update the count:
                     _mapSecuritiesCount.AddOrUpdate(stock,
@@ -448,7 +449,7 @@ namespace Belrarix.Feeds.Finance.Simulators
             delegate (IStock security, List<IMarketUpdateAsk> list)
             {
                 // The count is decremented only for a callback that is actually in the list.
-                if (list.Contains(callback))
+                lock (list) if (list.Contains(callback))
                 {
                     _mapSecuritiesCount.AddOrUpdate(stock,
                         delegate(IStock symbol)
@@ -505,7 +506,7 @@ namespace Belrarix.Feeds.Finance.Simulators
                 {
                     // The count is decremented only when this callback was registered for
                     // last-price updates.
-                    if (list.Contains(callback))
+                    lock (list) if (list.Contains(callback))
                     {
                         //Update the count:
                         _mapSecuritiesCount.AddOrUpdate(stock,
@@ -561,7 +562,7 @@ namespace Belrarix.Feeds.Finance.Simulators
             delegate (IStock security, List<IMarketUpdatePhase> list)
             {
                 // The count changes only when the phase callback is actually present in the list.
-                if (list.Contains(callback))
+                lock (list) if (list.Contains(callback))
                 {
                     //Update the count
                     _mapSecuritiesCount.AddOrUpdate(stock, 

@@ -6,8 +6,9 @@ using Belrarix.Toolbox.Collections;
 namespace Belrarix.Structure.Finance.Strategies
 {
     /// <summary>
-    /// What the Terrapin and Dastan managers share: their stocks by database id, each subscribed
-    /// to its last prices, the units the stocks open, and one StrategyUnitSummary per strategy.
+    /// What the Terrapin, Dastan and Moss managers share: their stocks by database id, each
+    /// subscribed to its last prices, the units the stocks open, and one StrategyUnitSummary per
+    /// strategy.
     /// </summary>
     public abstract class StrategyManagement<TStock, TUnit>
         where TStock : Strategy, IMarketUpdateLast

@@ -5,6 +5,7 @@ using Belrarix.Objects.Finance.Assets.Stock;
 using Belrarix.Objects.Finance.Phases;
 using Belrarix.Objects.Finance.Prices;
 using Belrarix.Structure.Finance.Prices;
+using Belrarix.Toolbox.Collections;
 using NLog;
 using System;
 using System.Collections.Concurrent;
@@ -234,7 +235,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                     // Moves the last price onto the same date at 16:29:59, e.g. a trade at
                     // 14:05:10 on a day becomes 16:29:59 on that day, and sends it as the close.
                     last.TimeStamp = last.TimeStamp.Date + EOD;
-                    callbacks.ForEach(callback => callback.OnPriceLast(stock, last));
+                    callbacks.Snapshot().ForEach(callback => callback.OnPriceLast(stock, last));
                 }
             }
         }
@@ -294,7 +295,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                             List<IMarketUpdateBid> callbacks;
                             if (_mapBidRequests.TryGetValue(stockWatch.Stock, out callbacks))
                             {
-                                callbacks.ForEach(callback => callback.OnPriceBid(stockWatch.Stock, best));
+                                callbacks.Snapshot().ForEach(callback => callback.OnPriceBid(stockWatch.Stock, best));
                             }
                         }
                         else
@@ -302,7 +303,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                             List<IMarketUpdateAsk> callbacks;
                             if (_mapAskRequests.TryGetValue(stockWatch.Stock, out callbacks))
                             {
-                                callbacks.ForEach(callback => callback.OnPriceAsk(stockWatch.Stock, best));
+                                callbacks.Snapshot().ForEach(callback => callback.OnPriceAsk(stockWatch.Stock, best));
                             }
                         }
                     }
@@ -324,7 +325,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                             List<IMarketUpdateBid> callbacks;
                             if (_mapBidRequests.TryGetValue(stockWatch.Stock, out callbacks))
                             {
-                                callbacks.ForEach(callback => callback.OnPriceBid(stockWatch.Stock, best));
+                                callbacks.Snapshot().ForEach(callback => callback.OnPriceBid(stockWatch.Stock, best));
                             }
                         }
                         else
@@ -332,7 +333,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                             List<IMarketUpdateAsk> callbacks;
                             if (_mapAskRequests.TryGetValue(stockWatch.Stock, out callbacks))
                             {
-                                callbacks.ForEach(callback => callback.OnPriceAsk(stockWatch.Stock, best));
+                                callbacks.Snapshot().ForEach(callback => callback.OnPriceAsk(stockWatch.Stock, best));
                             }
                         }
                     }
@@ -343,7 +344,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                         List<IMarketUpdateLast> callbacks;
                         if (_mapLastRequests.TryGetValue(stockWatch.Stock, out callbacks))
                         {
-                            callbacks.ForEach(callback => callback.OnPriceLast(stockWatch.Stock, last));
+                            callbacks.Snapshot().ForEach(callback => callback.OnPriceLast(stockWatch.Stock, last));
                         }
                     }
 
@@ -370,7 +371,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                             List<IMarketUpdateBid> callbacks;
                             if (_mapBidRequests.TryGetValue(stockWatch.Stock, out callbacks))
                             {
-                                callbacks.ForEach(callback => callback.OnPriceBid(stockWatch.Stock, best));
+                                callbacks.Snapshot().ForEach(callback => callback.OnPriceBid(stockWatch.Stock, best));
                             }
                         }
                         else
@@ -378,7 +379,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                             List<IMarketUpdateAsk> callbacks;
                             if (_mapAskRequests.TryGetValue(stockWatch.Stock, out callbacks))
                             {
-                                callbacks.ForEach(callback => callback.OnPriceAsk(stockWatch.Stock, best));
+                                callbacks.Snapshot().ForEach(callback => callback.OnPriceAsk(stockWatch.Stock, best));
                             }
                         }
                     }
@@ -404,7 +405,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                     List<IMarketUpdateLast> callbacks;
                     if (_mapLastRequests.TryGetValue(stockWatch.Stock, out callbacks))
                     {
-                        callbacks.ForEach(callback => callback.OnPriceLast(stockWatch.Stock, stockWatch.Last));
+                        callbacks.Snapshot().ForEach(callback => callback.OnPriceLast(stockWatch.Stock, stockWatch.Last));
                     }
                 }
             }
@@ -448,7 +449,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                         {
                             // A callback already in the list is not added or counted again, and
                             // requestCount stays 0 in that case.
-                            if (!list.Contains(callback))
+                            lock (list) if (!list.Contains(callback))
                             {
                                 requestCount = _mapSecuritiesCount.AddOrUpdate(security,
                                     key =>
@@ -492,7 +493,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                         },
                         (security, list) =>
                         {
-                            if (!list.Contains(callback))
+                            lock (list) if (!list.Contains(callback))
                             {
                                 requestCount = _mapSecuritiesCount.AddOrUpdate(security,
                                     key =>
@@ -535,7 +536,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                         },
                         (security, list) =>
                         {
-                            if (!list.Contains(callback))
+                            lock (list) if (!list.Contains(callback))
                             {
                                 requestCount = _mapSecuritiesCount.AddOrUpdate(security,
                                     key =>
@@ -577,7 +578,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                         },
                         (security, list) =>
                         {
-                            if (!list.Contains(callback))
+                            lock (list) if (!list.Contains(callback))
                             {
                                 requestCount = _mapSecuritiesCount.AddOrUpdate(security,
                                     key =>
@@ -621,7 +622,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                     {
                         // Only a callback that is actually in the list lowers the count and raises
                         // OnSubscriptionRemoved.
-                        if (list.Contains(callback))
+                        lock (list) if (list.Contains(callback))
                         {
                             _mapSecuritiesCount.AddOrUpdate(security,
                                 key =>
@@ -667,7 +668,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                     },
                     (security, list) =>
                     {
-                        if (list.Contains(callback))
+                        lock (list) if (list.Contains(callback))
                         {
                             _mapSecuritiesCount.AddOrUpdate(security,
                                 key =>
@@ -714,7 +715,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                         },
                         (security, list) =>
                         {
-                            if (list.Contains(callback))
+                            lock (list) if (list.Contains(callback))
                             {
                                 _mapSecuritiesCount.AddOrUpdate(security,
                                     key =>
@@ -759,7 +760,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                     },
                     (security, list) =>
                     {
-                        if (list.Contains(callback))
+                        lock (list) if (list.Contains(callback))
                         {
                             _mapSecuritiesCount.AddOrUpdate(security,
                                 key =>

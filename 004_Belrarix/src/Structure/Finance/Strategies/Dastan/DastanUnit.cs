@@ -381,9 +381,8 @@ namespace Belrarix.Structure.Finance.Strategies.Dastan
                         if (caller.QuantityFilled > 0)
                         {
                             ExitActual = caller.AveragePrice;
-                            // Remaining is a uint, so subtracting more than remains wraps around
-                            // instead of going negative.
-                            Remaining -= caller.Quantity;
+                            // Only what the exit filled is sold; Remaining keeps the rest.
+                            Remaining -= caller.QuantityFilled;
 
                             if (Log.IsFatalEnabled) Log.Fatal("{0}|Terrapin exit leg partially failed we recieved only {1}@{2} leaving a difference of {3}",
                                 _logId, _quantityRemain, caller.AveragePrice);

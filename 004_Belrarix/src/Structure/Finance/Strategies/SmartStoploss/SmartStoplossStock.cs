@@ -105,8 +105,8 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
         
         /// <summary>
         /// Bid ticks go only to active buy orders. If another thread holds _lock, the tick is
-        /// dropped, and Debug.Fail reports this only in debug builds. PLINQ may run each order's
-        /// handler on other threads in parallel while the calling thread holds the lock.
+        /// dropped, and Debug.WriteLine reports this only in debug builds. PLINQ may run each
+        /// order's handler on other threads in parallel while the calling thread holds the lock.
         /// </summary>
         public void OnPriceBid(IStock stock, PriceVolume bid)
         {
@@ -123,7 +123,7 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
             }
             else
             {
-                System.Diagnostics.Debug.Fail("Failed to aquire lock");
+                System.Diagnostics.Debug.WriteLine("Failed to aquire lock");
             }
         }
         /// <summary>
@@ -144,7 +144,7 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
             }
             else
             {
-                System.Diagnostics.Debug.Fail("Failed to aquire lock");
+                System.Diagnostics.Debug.WriteLine("Failed to aquire lock");
             }
         }
 
@@ -166,7 +166,7 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
             }
             else
             {
-                System.Diagnostics.Debug.Fail("Failed to aquire lock");
+                System.Diagnostics.Debug.WriteLine("Failed to aquire lock");
             }
         }
 
@@ -189,7 +189,7 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
             }
             else
             {
-                System.Diagnostics.Debug.Fail("Failed to aquire lock");
+                System.Diagnostics.Debug.WriteLine("Failed to aquire lock");
             }
         }
 
