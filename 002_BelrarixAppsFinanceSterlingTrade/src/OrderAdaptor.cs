@@ -675,7 +675,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                 case ExchangeMIC.ARCX: return "ARCA";
                 case ExchangeMIC.BATS_US: return "BATS";
                 case ExchangeMIC.XNYS: return "NYSE";
-                case ExchangeMIC.EDGA: return "EDGX";
+                case ExchangeMIC.EDGA: return "EDGA";
                 case ExchangeMIC.EDGX: return "EDGX";
             }
 

@@ -341,8 +341,9 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         #region IMarketFeedAdaptor
 
         /// <summary>
-        /// Registers every stored symbol with a positive count, since Subscribe calls made before
-        /// start only stored them. Any exception returns false and leaves IsStarted false.
+        /// Registers every stored symbol with a positive count or a raw subscription, since
+        /// Subscribe calls made before start only stored them. Any exception returns false and
+        /// leaves IsStarted false.
         /// </summary>
         public override bool Start()
         {
@@ -354,9 +355,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                     {
                         foreach (var security in this._mapSecurities)
                         {
-                            // Raw-only subscriptions are not counted here, so those symbols are
-                            // not registered on start.
-                            if (this._mapSecuritiesCount[security.Key].Count > 0)
+                            if (this.IsRequested(security.Key) || this.IsRawRequested(security.Key))
                             {
                                 RegisterQuote(security.Value);
                             }
@@ -665,8 +664,9 @@ namespace Belrarix.Apps.Finance.SterlingTrader
 
         /// <summary>
         /// Removes the callback if present and decrements the symbol count. Reaching zero
-        /// deregisters while started, and the security stays stored. Unsubscribing an unknown stock
-        /// creates an empty list and a zero counter, and stores the security.
+        /// deregisters while started, unless a raw subscription still needs the symbol, and the
+        /// security stays stored. Unsubscribing an unknown stock creates an empty list and a zero
+        /// counter, and stores the security.
         /// </summary>
         public void UnsubscribeBid(IStock stock, IMarketUpdateBid callback)
         {
@@ -706,7 +706,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                         var requestCount = value.Decrement();
                         if (requestCount == 0 && this.IsStarted)
                         {
-                            DeRegisterQuote(key);
+                            DeRegisterQuote(key, false);
                         }
 
                         if (this.OnSubscriptionRemoved != null)
@@ -761,7 +761,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                         var requestCount = value.Decrement();
                         if (requestCount == 0 && this.IsStarted)
                         {
-                            DeRegisterQuote(key);
+                            DeRegisterQuote(key, false);
                         }
 
                         if (this.OnSubscriptionRemoved != null)
@@ -816,7 +816,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                         var requestCount = value.Decrement();
                         if (requestCount == 0 && this.IsStarted)
                         {
-                            DeRegisterQuote(key);
+                            DeRegisterQuote(key, false);
                         }
 
                         if (this.OnSubscriptionRemoved != null)
@@ -871,7 +871,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                         var requestCount = value.Decrement();
                         if (requestCount == 0 && this.IsStarted)
                         {
-                            DeRegisterQuote(key);
+                            DeRegisterQuote(key, false);
                         }
 
                         if (this.OnSubscriptionRemoved != null)
@@ -929,7 +929,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             {
                 if ((count = count - 1) == 0 && this.IsStarted)
                 {
-                    DeRegisterQuote(key);
+                    DeRegisterQuote(key, true);
                 }
 
                 if (this.OnSubscriptionRemoved != null)
@@ -956,11 +956,25 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         }
 
         /// <summary>
-        /// Deregisters by symbol alone, whatever the stock type.
+        /// Deregisters by symbol alone, whatever the stock type, unless the other kind of request
+        /// still needs the symbol: a raw subscription when the callback count reached zero, a bid,
+        /// ask, last or phase callback when a raw count did (raw).
         /// </summary>
-        private void DeRegisterQuote(IStock stock)
+        private void DeRegisterQuote(IStock stock, bool raw)
         {
-            base.DeRegisterQuote(stock.Symbol, "*");
+            if (raw ? !this.IsRequested(stock.Symbol) : !this.IsRawRequested(stock.Symbol))
+                base.DeRegisterQuote(stock.Symbol, "*");
+        }
+
+        private bool IsRequested(string symbol)
+        {
+            RequestCounter counter;
+            return this._mapSecuritiesCount.TryGetValue(symbol, out counter) && counter.Count > 0;
+        }
+
+        private bool IsRawRequested(string symbol)
+        {
+            return this._mapRawRequests.Any(request => request.Key.Symbol == symbol && request.Value > 0);
         }
 
         #endregion

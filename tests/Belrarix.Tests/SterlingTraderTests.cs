@@ -175,6 +175,31 @@ namespace Belrarix.Tests
         }
 
         [Fact]
+        public void RawSubscriptionMadeBeforeStartIsRegisteredAndOutlivesTheLastBidSubscriber()
+        {
+            var quotes = new QuoteAdaptor("SterlingTrader");
+            var raw = new BlockingCollection<string>();
+            quotes.OnRawQuoteUpdate += (time, symbol, phase, last, lastSize, hasLast, bid, bidSize, hasBid, ask, askSize, hasAsk) => raw.Add(Format("{0} bid {1}@{2}", symbol, bidSize, bid));
+            var stock = new StockSecurity("STQ10.LN", MarketMIC.XLON);
+            quotes.SubscribeRawUpdates(stock);
+            try
+            {
+                Assert.True(quotes.Start());
+                SterlingTerminal.SendQuote("STQ10.LN LSE 10.00 100 LSE 10.10 200 - -");
+                Assert.Equal("STQ10.LN bid 100@10", Next(raw));
+
+                quotes.SubscribeBid(stock, this);
+                quotes.UnsubscribeBid(stock, this);
+                SterlingTerminal.SendQuote("STQ10.LN LSE 10.01 300 LSE 10.10 200 - -");
+                Assert.Equal("STQ10.LN bid 300@10.01", Next(raw));
+            }
+            finally
+            {
+                quotes.Stop();
+            }
+        }
+
+        [Fact]
         public void SubmittedOrderIsAcceptedAndFilledAtItsLimit()
         {
             var events = new TestOrderEvents();
