@@ -4,13 +4,13 @@ namespace BraveNex
     using System;
 
     /// <summary>
-    /// The stand-in's API is always on.
+    /// The stand-in's API is on unless SterlingTerminal.ApiEnabled is turned off.
     /// </summary>
     public class STIAppClass : STIApp
     {
         public Boolean IsApiEnabled()
         {
-            return true;
+            return SterlingTerminal.ApiEnabled;
         }
 
         public void SwitchLinkGroupSymbol(Int32 nLinkGroup, String bstrSym, String bstrExch)

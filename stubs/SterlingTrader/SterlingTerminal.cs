@@ -44,6 +44,11 @@ namespace BraveNex
         }
 
         /// <summary>
+        /// Whether the terminal's API is enabled, as STIApp.IsApiEnabled answers; on by default.
+        /// </summary>
+        public static Boolean ApiEnabled { get; set; } = true;
+
+        /// <summary>
         /// A quote in the quote file's format, sent to the symbol's registrations.
         /// </summary>
         public static void SendQuote(String line)

@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Belrarix.Apps.Finance.SterlingQuoteRecorder;
 using Belrarix.Data.Finance.BelrarixData;
+using BraveNex;
 using Xunit;
 
 namespace Belrarix.Tests
@@ -15,6 +16,7 @@ namespace Belrarix.Tests
     /// The quote recorder as its program starts it, on the terminal's stand-in and the PostgreSQL
     /// that .ci/test starts.
     /// </summary>
+    [Collection("Sterling Trader terminal")]
     public class SterlingQuoteRecorderTests
     {
         private const string QuoteFile = "SterlingQuoteRecorderTests.quotes.txt";
@@ -72,6 +74,20 @@ namespace Belrarix.Tests
             Assert.Equal(new[] { "10.05 50 10.00 100 10.10 200", "10.06 60 10.01 150 10.11 250" }, Recorded(linq, Symbols[0]));
             Assert.Equal(new[] { "0.00 0 20.00 300 20.20 400" }, Recorded(linq, Symbols[1]));
             Assert.Empty(Recorded(linq, Symbols[2]));
+        }
+
+        [Fact]
+        public void RecorderWhoseFeedNeverStartsTellsTheProgram()
+        {
+            SterlingTerminal.ApiEnabled = false;
+            try
+            {
+                Assert.Throws<InvalidOperationException>(() => Program.Start(TextWriter.Null));
+            }
+            finally
+            {
+                SterlingTerminal.ApiEnabled = true;
+            }
         }
     }
 }

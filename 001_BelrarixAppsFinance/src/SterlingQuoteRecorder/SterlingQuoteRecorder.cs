@@ -16,7 +16,7 @@ namespace Belrarix.Apps.Finance.SterlingQuoteRecorder
     {
         /// <summary>
         /// The check runs after each failed Start, at counts 0 to 3, so the feed is tried 4 times
-        /// with about 1s between tries before the constructor gives up.
+        /// with about 1s between tries before the constructor gives up and throws.
         /// </summary>
         private int MAX_APICONNECTS = 3;
 
@@ -29,10 +29,8 @@ namespace Belrarix.Apps.Finance.SterlingQuoteRecorder
                 // Only start the PriceFeed once, then use the existing connection for all other functions.
                 // If the price feed connection fails, terminate this thread and retry following connection if allowed.
                 System.Threading.Thread.Sleep(1000);
-                // Returning here leaves _db and _timer null, which UpdateData and Dispose check
-                // for.
                 if (connectCount >= this.MAX_APICONNECTS)
-                    return;
+                    throw new InvalidOperationException("The price feed " + this.PriceFeed.FeedName + " did not start");
             }
 
             // Connection to the database
@@ -99,7 +97,7 @@ namespace Belrarix.Apps.Finance.SterlingQuoteRecorder
         public Int64 PricesPerSecond { get { return this._countMessagesPerSecond; } }
 
         // Timestamp of last time we collected a price
-        public string UpdateTimestamp { get { return this._db.BulkPriceUpdateTime.ToString("s"); } }
+        public string UpdateTimestamp { get { var db = this._db; return db == null ? null : db.BulkPriceUpdateTime.ToString("s"); } }
         /// <summary>
         /// Each statistic event replaces the last figures rather than adding to them, e.g. "120
         /// updates collected in 0.250s".
@@ -190,10 +188,11 @@ namespace Belrarix.Apps.Finance.SterlingQuoteRecorder
         {
             Int64 messagesTotal;
 
-            // Bulk price update message update.
-            if (this._db != null)
+            // Bulk price update message update, from one read of _db, which Dispose nulls.
+            var db = this._db;
+            if (db != null)
             {
-                messagesTotal = this._db.BulkPriceTotalUpdates;
+                messagesTotal = db.BulkPriceTotalUpdates;
                 // The difference between ticks gives the rate, e.g. a total going from 5000 to
                 // 5600 gives 600. The first tick counts everything since startup.
                 this._countMessagesPerSecond = messagesTotal - this._counterMessagesTotal;
@@ -233,8 +232,8 @@ namespace Belrarix.Apps.Finance.SterlingQuoteRecorder
             if (this._db != null)
             {
                 this._db.Dispose();
-                // Nulling _db makes a late tick skip its counter read and keeps a second Dispose
-                // from disposing it again.
+                // Nulling _db makes a late tick skip its counter read and timestamp and keeps a
+                // second Dispose from disposing it again.
                 this._db = null;
             }
         }
