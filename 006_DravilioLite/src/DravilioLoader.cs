@@ -135,13 +135,16 @@ namespace DravilioLite
                     var tradingSimulator = new TradingSimulator();
 
                     // MarketFeed and TradingFeed are only assigned after both Start calls succeed.
-                    // A failed start leaves the earlier values in place, and Exit does not see
-                    // these adaptors.
+                    // A failed start leaves the earlier values in place, and stops the market feed
+                    // it started, which Exit does not see.
                     if (!marketData.Start())
                         return false;
 
                     if (!tradingSimulator.Start())
+                    {
+                        marketData.Stop();
                         return false;
+                    }
 
                     MarketFeed = marketData;
                     TradingFeed = tradingSimulator;
@@ -178,7 +181,10 @@ namespace DravilioLite
                             return false;
 
                         if (!orderAdaptor.Start())
+                        {
+                            quoteAdaptor.Stop();
                             return false;
+                        }
 
                         MarketFeed = quoteAdaptor;
                         TradingFeed = orderAdaptor;
@@ -190,9 +196,10 @@ namespace DravilioLite
 
                         return true;
                     }
-                    catch
+                    catch (Exception e)
                     {
-                        // Any exception ends in a false return with the flag left off.
+                        // Any exception is logged and ends in a false return with the flag left off.
+                        Log.Error(e, "Connecting Sterling failed");
                         IsSterlingTraderToggleOn = false;
                     }
                 }
@@ -221,7 +228,10 @@ namespace DravilioLite
                             return false;
 
                         if (!tradingSimulator.Start())
+                        {
+                            quoteAdaptor.Stop();
                             return false;
+                        }
 
                         MarketFeed = quoteAdaptor;
                         TradingFeed = tradingSimulator;
@@ -239,8 +249,9 @@ namespace DravilioLite
 
                         return true;
                     }
-                    catch
+                    catch (Exception e)
                     {
+                        Log.Error(e, "Connecting Sterling Simulation failed");
                         IsSterlingSimulationToggleOn = false;
                     }
                 }
@@ -253,11 +264,16 @@ namespace DravilioLite
         internal void Exit()
         {
             Log.Info("Shutting down Sterling API");
-            // Exceptions from Stop are swallowed so the termination lines are still logged.
+            // Exceptions from Stop are swallowed so the other feed is still stopped and the
+            // termination lines are still logged.
             try
             {
                 if (MarketFeed != null)
                     MarketFeed.Stop();
+            }
+            catch { }
+            try
+            {
                 if (TradingFeed != null)
                     TradingFeed.Stop();
             }

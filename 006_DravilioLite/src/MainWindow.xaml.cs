@@ -191,9 +191,15 @@ namespace DravilioLite
 
         private void ButtonFractionAdd_Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Runs back on the UI thread. The boxes are cleared and the button re-enabled even
-            // when the add threw, since e.Error is not checked.
+            // Runs back on the UI thread. The button is re-enabled; the boxes are cleared only
+            // when the add worked, else the user is shown why it failed.
             _button_FractionAdd.IsEnabled = true;
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, "Fraction");
+                return;
+            }
+
             _textBox_Fraction_StockA.Clear();
             _textBox_Fraction_StockB.Clear();
         }
