@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using System.Threading;
 using Belrarix.Feeds.Finance.Bats.Adaptors;
 using Belrarix.Objects.Finance.Assets.Stock;
 using Belrarix.Objects.Finance.Markets;
@@ -36,6 +38,27 @@ namespace Belrarix.Tests
         public static string Trade(TimeSpan time, string symbol, double price)
         {
             return string.Format(CultureInfo.InvariantCulture, "S{0:D8}P000000000000B000100{1,-6}{2:D10}000000000000", (long)time.TotalMilliseconds, symbol, (long)Math.Round(price * 10000));
+        }
+    }
+
+    /// <summary>
+    /// Runs two calls on two threads let go together, as two callers reaching a feed at once.
+    /// </summary>
+    public static class AtOnce
+    {
+        public static void Run(Action first, Action second)
+        {
+            int ready = 0;
+            Action<Action> go = action =>
+            {
+                Interlocked.Increment(ref ready);
+                SpinWait.SpinUntil(() => Volatile.Read(ref ready) == 2);
+                action();
+            };
+            var other = new Thread(() => go(second));
+            other.Start();
+            go(first);
+            other.Join();
         }
     }
 
@@ -87,6 +110,23 @@ namespace Belrarix.Tests
             }, updates.Of(bbb));
             Assert.Empty(updates.Of(ccc));
             Assert.Equal(0ul, ccc.Prices.Bid.Volume);
+        }
+
+        [Fact]
+        public void TwoThreadsSubscribingOneStockAtOnceCountEachCallbackOnce()
+        {
+            var adaptor = new PitchFileMarketFeedAdaptor();
+            var counts = new ConcurrentDictionary<IStock, long>();
+            adaptor.OnSubscriptionRemoved += (stock, count) => counts[stock] = count;
+            TestPriceUpdates first = new TestPriceUpdates(), second = new TestPriceUpdates();
+            for (int i = 0; i < 2000; i++)
+            {
+                var stock = new StockSecurity("S" + i, MarketMIC.XLON);
+                AtOnce.Run(() => adaptor.SubscribeBid(stock, first), () => adaptor.SubscribeBid(stock, second));
+                adaptor.UnsubscribeBid(stock, first);
+                adaptor.UnsubscribeBid(stock, second);
+                Assert.Equal(0, counts[stock]);
+            }
         }
 
         [Fact]

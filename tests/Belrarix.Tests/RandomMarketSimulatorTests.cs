@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using Belrarix.Feeds.Finance.Simulators;
 using Belrarix.Objects.Finance.Assets.Stock;
@@ -39,6 +40,32 @@ namespace Belrarix.Tests
             int count = updates.Count;
             Thread.Sleep(1500);
             Assert.Equal(count, updates.Count);
+        }
+
+        [Fact]
+        public void StocksSubscribedFromTwoThreadsAtOnceGetNoPricesOnceUnsubscribed()
+        {
+            var simulator = new RandomMarketSimulator();
+            var stocks = new List<StockSecurity>();
+            TestPriceUpdates first = new TestPriceUpdates(), second = new TestPriceUpdates();
+            for (int i = 0; i < 2000; i++)
+            {
+                var stock = new StockSecurity("S" + i, MarketMIC.XLON);
+                AtOnce.Run(() => simulator.SubscribeBid(stock, first), () => simulator.SubscribeBid(stock, second));
+                simulator.UnsubscribeBid(stock, first);
+                simulator.UnsubscribeBid(stock, second);
+                stocks.Add(stock);
+            }
+            var subscribed = new StockSecurity("SIM", MarketMIC.XLON);
+            var updates = new TestPriceUpdates();
+            simulator.SubscribeLast(subscribed, updates);
+
+            simulator.Start();
+            updates.Next();
+            updates.Next();
+            simulator.Stop();
+
+            Assert.All(stocks, stock => Assert.Equal(0, stock.Prices.Last.Price));
         }
     }
 }

@@ -18,6 +18,8 @@ namespace Belrarix.Feeds.Finance.Simulators
         /// <summary>
         /// Stock to number of distinct (kind, callback) pairs registered. The count rises only when
         /// a callback is added to a list, and falls only when one is removed from a list.
+        /// Subscribes and unsubscribes hold its lock, so two at once cannot count one callback
+        /// twice.
         /// </summary>
         private ConcurrentDictionary<IStock, int> _mapSecuritiesCount = new ConcurrentDictionary<IStock, int>();
         /// <summary>
@@ -157,7 +159,7 @@ namespace Belrarix.Feeds.Finance.Simulators
         public void SubscribeBid(IStock stock, IMarketUpdateBid callback)
         {
             //Add or update the lists:
-            _mapBidRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapBidRequests.AddOrUpdate(stock,
 
             //If it does not exist:
             delegate(IStock security)
@@ -213,7 +215,7 @@ namespace Belrarix.Feeds.Finance.Simulators
         public void SubscribeAsk(IStock stock, IMarketUpdateAsk callback)
         {
             //Add or update the lists:
-            _mapAskRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapAskRequests.AddOrUpdate(stock,
 
             //If it does not exist:
             delegate(IStock security)
@@ -263,7 +265,7 @@ namespace Belrarix.Feeds.Finance.Simulators
         public void SubscribeLast(IStock stock, IMarketUpdateLast callback)
         {
             //Add or update the lists:
-            _mapLastRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapLastRequests.AddOrUpdate(stock,
 
             //If it does not exist:
             delegate(IStock security)
@@ -313,7 +315,7 @@ namespace Belrarix.Feeds.Finance.Simulators
         public void SubscribePhase(IStock stock, IMarketUpdatePhase callback)
         {
             //Add or update the lists:
-            _mapPhaseRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapPhaseRequests.AddOrUpdate(stock,
 
             //If it does not exist:
             delegate(IStock security)
@@ -365,7 +367,7 @@ namespace Belrarix.Feeds.Finance.Simulators
         {
             // Unsubscribing from a stock that has no bid list still creates an empty list for it.
             // After that the stock is present in the map.
-            _mapBidRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapBidRequests.AddOrUpdate(stock,
 
             //If it does not exist:
             delegate (IStock security)
@@ -424,7 +426,7 @@ namespace Belrarix.Feeds.Finance.Simulators
         public void UnsubscribeAsk(IStock stock, IMarketUpdateAsk callback)
         {
             // As with bid, an unknown stock gets an empty ask list and a count of at least 0.
-            _mapAskRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapAskRequests.AddOrUpdate(stock,
 
             //If it does not exist:
             delegate (IStock security)
@@ -480,7 +482,7 @@ namespace Belrarix.Feeds.Finance.Simulators
             {
                 // This runs only when the stock is a StockSecurity. For any other IStock, the call
                 // leaves the maps and counts untouched.
-                _mapLastRequests.AddOrUpdate(stock,
+                lock (_mapSecuritiesCount) _mapLastRequests.AddOrUpdate(stock,
 
                 //If it does not exist:
                 delegate(IStock security)
@@ -536,7 +538,7 @@ namespace Belrarix.Feeds.Finance.Simulators
         public void UnsubscribePhase(IStock stock, IMarketUpdatePhase callback)
         {
             //Add or update the lists:
-            _mapPhaseRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapPhaseRequests.AddOrUpdate(stock,
 
             //If it does not exist:
             delegate (IStock security)

@@ -40,7 +40,8 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
         private ConcurrentDictionary<string, StockWatch> _mapDepthOrderRef = new ConcurrentDictionary<string, StockWatch>();
         // Map Symbol -> Book
         private ConcurrentDictionary<string, StockWatch> _mapDepthSymbol = new ConcurrentDictionary<string, StockWatch>();
-        // Map IStock -> Instances Count
+        // Map IStock -> Instances Count; subscribes and unsubscribes hold its lock, so each
+        // callback added or removed moves the count once.
         private ConcurrentDictionary<IStock, int> _mapSecuritiesCount = new ConcurrentDictionary<IStock, int>();
 
         // Market Events
@@ -427,7 +428,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
             int requestCount = 0;
             // The count in _mapSecuritiesCount is shared by bid, ask, last and phase subscriptions
             // of the same stock.
-            _mapBidRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapBidRequests.AddOrUpdate(stock,
                         security =>
                         {
                             // Runs only when this stock has no Bid list yet; the per-stock count
@@ -477,7 +478,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
         public void SubscribeAsk(IStock stock, IMarketUpdateAsk callback)
         {
             int requestCount = 0;
-            _mapAskRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapAskRequests.AddOrUpdate(stock,
                         security =>
                         {
                             // Same counting as SubscribeBid, for the ask list.
@@ -519,7 +520,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
         public void SubscribeLast(IStock stock, IMarketUpdateLast callback)
         {
             int requestCount = 0;
-            _mapLastRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapLastRequests.AddOrUpdate(stock,
                         security =>
                         {
                             // Same counting as SubscribeBid; these are also the stocks that
@@ -562,7 +563,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
         public void SubscribePhase(IStock stock, IMarketUpdatePhase callback)
         {
             int requestCount = 0;
-            _mapPhaseRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapPhaseRequests.AddOrUpdate(stock,
                         security =>
                         {
                             // Same counting as SubscribeBid, for the phase list.
@@ -605,7 +606,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
         {
             // Unsubscribing from a stock with no Bid list still creates an empty list and, when
             // the stock is new, a count of 0 and a symbol entry, so the stock is kept afterwards.
-            _mapBidRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapBidRequests.AddOrUpdate(stock,
                     security =>
                     {
                         _mapSecuritiesCount.AddOrUpdate(security,
@@ -653,7 +654,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
         public void UnsubscribeAsk(IStock stock, IMarketUpdateAsk callback)
         {
             // Same rules as UnsubscribeBid, for the ask list.
-            _mapAskRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapAskRequests.AddOrUpdate(stock,
                     security =>
                     {
                         _mapSecuritiesCount.AddOrUpdate(security,
@@ -700,7 +701,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
             // this call does nothing.
             if (stock is StockSecurity)
             {
-                _mapLastRequests.AddOrUpdate(stock,
+                lock (_mapSecuritiesCount) _mapLastRequests.AddOrUpdate(stock,
                         security =>
                         {
                             _mapSecuritiesCount.AddOrUpdate(security,
@@ -745,7 +746,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
         public void UnsubscribePhase(IStock stock, IMarketUpdatePhase callback)
         {
             // Same rules as UnsubscribeBid, for the phase list.
-            _mapPhaseRequests.AddOrUpdate(stock,
+            lock (_mapSecuritiesCount) _mapPhaseRequests.AddOrUpdate(stock,
                     security =>
                     {
                         _mapSecuritiesCount.AddOrUpdate(security,

@@ -61,6 +61,7 @@ namespace Belrarix.Feeds.Finance.Chix.CHIXMD.Messages
         
         public OrderAdd(DateTime timeStamp, Int32 orderReference, Boolean isBuy, UInt64 shares, String stock, Double price)
         {
+            TimeStampMillis = (Int32)(timeStamp - MessageParser.Date).TotalMilliseconds;
             OrderReference = orderReference;
             IsBuy = isBuy;
             Shares = shares;
