@@ -146,10 +146,9 @@ namespace Belrarix.Feeds.Finance.Simulators
         private void InitialisePrices(IStock stock)
         {
             //Initialise prices:
-            var initial = _random.Next(100, 1000000) / 100;
-            // Next(100, 1000000) yields 100..999999. Dividing by 100 as integers drops the
-            // remainder, so the price is a whole number from 1 to 9999. For example, 123456 / 100
-            // gives 1234, not 1234.56.
+            var initial = _random.Next(100, 1000000) / 100.0;
+            // Next(100, 1000000) yields 100..999999 cents, so the price runs from 1.00 to 9999.99.
+            // For example, 123456 gives 1234.56.
             stock.Prices.Last.Price = initial;
         }
 
@@ -478,58 +477,53 @@ namespace Belrarix.Feeds.Finance.Simulators
         public void UnsubscribeLast(IStock stock, IMarketUpdateLast callback)
         {
             //Add or update the lists:
-            if (stock is StockSecurity)
+            lock (_mapSecuritiesCount) _mapLastRequests.AddOrUpdate(stock,
+
+            //If it does not exist:
+            delegate(IStock security)
             {
-                // This runs only when the stock is a StockSecurity. For any other IStock, the call
-                // leaves the maps and counts untouched.
-                lock (_mapSecuritiesCount) _mapLastRequests.AddOrUpdate(stock,
-
-                //If it does not exist:
-                delegate(IStock security)
-                {
-                    _mapSecuritiesCount.AddOrUpdate(stock,
-                            delegate(IStock symbol)
-                            {
-                                // A stock seen for the first time is recorded with a count of 0.
-                                return 0;
-                            },
-                            delegate(IStock symbol, int count)
-                            {
-                                // The existing count is unchanged because no callback was removed.
-                                return count;
-                            });
-
-                    //We don't have to remove anything:
-                    return new List<IMarketUpdateLast>();
-                },
-
-                    //If it does exist:
-                delegate (IStock security, List<IMarketUpdateLast> list)
-                {
-                    // The count is decremented only when this callback was registered for
-                    // last-price updates.
-                    lock (list) if (list.Contains(callback))
-                    {
-                        //Update the count:
-                        _mapSecuritiesCount.AddOrUpdate(stock,
-                        delegate (IStock symbol)
+                _mapSecuritiesCount.AddOrUpdate(stock,
+                        delegate(IStock symbol)
                         {
+                            // A stock seen for the first time is recorded with a count of 0.
                             return 0;
                         },
-                        delegate (IStock symbol, int count)
+                        delegate(IStock symbol, int count)
                         {
-                            // This removes one subscription from the count shared across all
-                            // kinds.
-                            return count = count - 1;
+                            // The existing count is unchanged because no callback was removed.
+                            return count;
                         });
 
-                        // The list entry remains even after it becomes empty.
-                        list.Remove(callback);
-                    }
+                //We don't have to remove anything:
+                return new List<IMarketUpdateLast>();
+            },
 
-                    return list;
-                });
-            }
+                //If it does exist:
+            delegate (IStock security, List<IMarketUpdateLast> list)
+            {
+                // The count is decremented only when this callback was registered for
+                // last-price updates.
+                lock (list) if (list.Contains(callback))
+                {
+                    //Update the count:
+                    _mapSecuritiesCount.AddOrUpdate(stock,
+                    delegate (IStock symbol)
+                    {
+                        return 0;
+                    },
+                    delegate (IStock symbol, int count)
+                    {
+                        // This removes one subscription from the count shared across all
+                        // kinds.
+                        return count = count - 1;
+                    });
+
+                    // The list entry remains even after it becomes empty.
+                    list.Remove(callback);
+                }
+
+                return list;
+            });
         }
 
         /// <summary>

@@ -151,70 +151,80 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
             if (!_isProcessingFile)
             {
                 _isProcessingFile = true;
-                // Clears prices and phases left from a previous replay before reading, so a second
-                // file starts from zero and Open.
-                InitialiseStocks();
-
-                // Read from file and send it to the client.
-                byte[] buffer = new byte[BUFFERSIZE];
-                ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-                string input = string.Empty;
-
-                using (FileStream stream = file.OpenRead())
-                using (GZipStream decompressionStream = new GZipStream(stream, CompressionMode.Decompress))
+                try
                 {
-                    // Clearing IsStarted through Stop ends the replay at the next pass; close
-                    // prices are still sent afterwards.
-                    while (IsStarted && decompressionStream.CanRead)
+                    // Clears prices and phases left from a previous replay before reading, so a
+                    // second file starts from zero and Open.
+                    InitialiseStocks();
+
+                    // Read from file and send it to the client.
+                    byte[] buffer = new byte[BUFFERSIZE];
+                    ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
+                    string input = string.Empty;
+
+                    using (FileStream stream = file.OpenRead())
+                    using (GZipStream decompressionStream = new GZipStream(stream, CompressionMode.Decompress))
                     {
-                        // Holds back reading while the client has more than MAX_QUEUE messages
-                        // waiting, so a fast file read cannot grow the queue without bound. The
-                        // read resumes after 100 ms pauses.
-                        if (_batsPitchClient.Count > MAX_QUEUE)
+                        // Clearing IsStarted through Stop ends the replay at the next pass; close
+                        // prices are still sent afterwards.
+                        while (IsStarted && decompressionStream.CanRead)
                         {
-                            Thread.Sleep(100);
-                        }
-                        else
-                        {
-                            int numBytes = decompressionStream.Read(buffer, 0, BUFFERSIZE);
-                            if (numBytes > 0)
+                            // Holds back reading while the client has more than MAX_QUEUE messages
+                            // waiting, so a fast file read cannot grow the queue without bound. The
+                            // read resumes after 100 ms pauses.
+                            if (_batsPitchClient.Count > MAX_QUEUE)
                             {
-                                // ASCII decoding makes one byte equal one character, so a line cut
-                                // across two reads is rejoined here without breaking a multi-byte
-                                // character.
-                                input += encoding.GetString(buffer, 0, numBytes);
-
-                                // Scan for terminating chars.
-                                int termPos = input.IndexOf(TERMINATOR);
-
-                                // Splits every complete line in the buffered text into one client
-                                // message; an empty line is one too, and fails to parse.
-                                while (termPos >= 0)
-                                {
-                                    _batsPitchClient.EnqueueMessage(input.Substring(0, termPos));
-                                    // Drops the message and its terminator from the pending text;
-                                    // any partial line after the last terminator stays in input
-                                    // and is completed by the next read.
-                                    input = input.Remove(0, termPos + 1);
-                                    termPos = input.IndexOf(TERMINATOR);
-                                }
+                                Thread.Sleep(100);
                             }
                             else
                             {
-                                // A zero-byte read means the decompressed stream is finished. Any
-                                // text left after the last terminator is never enqueued.
-                                break;
+                                int numBytes = decompressionStream.Read(buffer, 0, BUFFERSIZE);
+                                if (numBytes > 0)
+                                {
+                                    // ASCII decoding makes one byte equal one character, so a line
+                                    // cut across two reads is rejoined here without breaking a
+                                    // multi-byte character.
+                                    input += encoding.GetString(buffer, 0, numBytes);
+
+                                    // Scan for terminating chars.
+                                    int termPos = input.IndexOf(TERMINATOR);
+
+                                    // Splits every complete line in the buffered text into one
+                                    // client message; an empty line is one too, and fails to parse.
+                                    while (termPos >= 0)
+                                    {
+                                        _batsPitchClient.EnqueueMessage(input.Substring(0, termPos));
+                                        // Drops the message and its terminator from the pending
+                                        // text; any partial line after the last terminator stays in
+                                        // input and is completed by the next read.
+                                        input = input.Remove(0, termPos + 1);
+                                        termPos = input.IndexOf(TERMINATOR);
+                                    }
+                                }
+                                else
+                                {
+                                    // A zero-byte read means the decompressed stream is finished;
+                                    // text left after the last terminator is the last message.
+                                    if (input.Length > 0)
+                                    {
+                                        _batsPitchClient.EnqueueMessage(input);
+                                    }
+                                    break;
+                                }
                             }
                         }
                     }
+                    // The close waits until the client has handled every line, unless Stop ends it.
+                    while (IsStarted && _batsPitchClient.Count > 0)
+                    {
+                        Thread.Sleep(10);
+                    }
+                    SendClosePrices();
                 }
-                // The close waits until the client has handled every line, unless Stop ends it.
-                while (IsStarted && _batsPitchClient.Count > 0)
+                finally
                 {
-                    Thread.Sleep(10);
+                    _isProcessingFile = false;
                 }
-                SendClosePrices();
-                _isProcessingFile = false;
             }
         }
 
@@ -697,12 +707,23 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
         /// </summary>
         public void UnsubscribeLast(IStock stock, IMarketUpdateLast callback)
         {
-            // Only StockSecurity stocks can be unsubscribed from last prices; for any other stock
-            // this call does nothing.
-            if (stock is StockSecurity)
-            {
-                lock (_mapSecuritiesCount) _mapLastRequests.AddOrUpdate(stock,
-                        security =>
+            // Same rules as UnsubscribeBid, for the last list.
+            lock (_mapSecuritiesCount) _mapLastRequests.AddOrUpdate(stock,
+                    security =>
+                    {
+                        _mapSecuritiesCount.AddOrUpdate(security,
+                            key =>
+                            {
+                                _mapDepthSymbol.TryAdd(key.Symbol, key.Prices);
+                                return 0;
+                            },
+                            (key, count) => { return count; }
+                        );
+                        return new List<IMarketUpdateLast>();
+                    },
+                    (security, list) =>
+                    {
+                        lock (list) if (list.Contains(callback))
                         {
                             _mapSecuritiesCount.AddOrUpdate(security,
                                 key =>
@@ -710,34 +731,19 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                                     _mapDepthSymbol.TryAdd(key.Symbol, key.Prices);
                                     return 0;
                                 },
-                                (key, count) => { return count; }
-                            );
-                            return new List<IMarketUpdateLast>();
-                        },
-                        (security, list) =>
-                        {
-                            lock (list) if (list.Contains(callback))
-                            {
-                                _mapSecuritiesCount.AddOrUpdate(security,
-                                    key =>
+                                (key, count) =>
+                                {
+                                    count--;
+                                    if (OnSubscriptionRemoved != null)
                                     {
-                                        _mapDepthSymbol.TryAdd(key.Symbol, key.Prices);
-                                        return 0;
-                                    },
-                                    (key, count) =>
-                                    {
-                                        count--;
-                                        if (OnSubscriptionRemoved != null)
-                                        {
-                                            OnSubscriptionRemoved(key, count);
-                                        }
-                                        return count;
-                                    });
-                                list.Remove(callback);
-                            }
-                            return list;
-                        });
-            }
+                                        OnSubscriptionRemoved(key, count);
+                                    }
+                                    return count;
+                                });
+                            list.Remove(callback);
+                        }
+                        return list;
+                    });
         }
 
         /// <summary>

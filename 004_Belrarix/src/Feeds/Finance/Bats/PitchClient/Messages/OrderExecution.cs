@@ -112,11 +112,11 @@ namespace Belrarix.Feeds.Finance.Bats.PitchClient.Messages
         #endregion
 
         /// <summary>
-        /// Copies the shared parse instance, regardless of which object Clone is called on.
+        /// Copies the object Clone is called on.
         /// </summary>
         public OrderExecution Clone()
         {
-            return new OrderExecution{ExecutedShares = _instance.ExecutedShares, OrderReference=_instance.OrderReference, TimeStampMillis =_instance.TimeStampMillis, TradeReference = _instance.TradeReference};
+            return new OrderExecution{ExecutedShares = this.ExecutedShares, OrderReference=this.OrderReference, TimeStampMillis =this.TimeStampMillis, TradeReference = this.TradeReference};
         }
     }
 }

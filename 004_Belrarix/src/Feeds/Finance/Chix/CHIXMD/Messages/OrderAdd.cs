@@ -167,11 +167,11 @@ namespace Belrarix.Feeds.Finance.Chix.CHIXMD.Messages
         #endregion
 
         /// <summary>
-        /// Copies the fields of the shared parse instance, whichever object Clone is called on.
+        /// Copies the fields of the object Clone is called on.
         /// </summary>
         public OrderAdd Clone()
         {
-            return new OrderAdd { IsBuy = m_Instance.IsBuy, OrderReference = m_Instance.OrderReference, TimeStampMillis = m_Instance.TimeStampMillis, Price = m_Instance.Price, PriceRaw = m_Instance.PriceRaw, Shares = m_Instance.Shares, Stock = m_Instance.Stock };
+            return new OrderAdd { IsBuy = this.IsBuy, OrderReference = this.OrderReference, TimeStampMillis = this.TimeStampMillis, Price = this.Price, PriceRaw = this.PriceRaw, Shares = this.Shares, Stock = this.Stock };
         }
 
     }
