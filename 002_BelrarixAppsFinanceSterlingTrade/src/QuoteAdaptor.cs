@@ -396,9 +396,9 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         {
             var requestCount = 0L;
 
-            // The counter is bumped inside the list delegates. ConcurrentDictionary may run these
-            // more than once under contention, which can over-count.
-            this._mapBidRequests.AddOrUpdate(stock, key => 
+            // The counter is bumped inside the list delegates. Subscribes and unsubscribes hold
+            // the count map's lock, so two of them at once cannot count one callback twice.
+            lock (this._mapSecuritiesCount) this._mapBidRequests.AddOrUpdate(stock, key => 
             { 
                 requestCount = 
                     this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol => 
@@ -468,7 +468,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         {
             var requestCount = 0L;
 
-            _mapAskRequests.AddOrUpdate(stock, key => 
+            lock (this._mapSecuritiesCount) this._mapAskRequests.AddOrUpdate(stock, key => 
             {
                 requestCount =
                     this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol => 
@@ -536,7 +536,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         {
             var requestCount = 0L;
 
-            this._mapLastRequests.AddOrUpdate(stock, key =>
+            lock (this._mapSecuritiesCount) this._mapLastRequests.AddOrUpdate(stock, key =>
             {
                 requestCount =
                     this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol =>
@@ -603,7 +603,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         {
             var requestCount = 0L;
 
-            this._mapPhaseRequests.AddOrUpdate(stock, key =>
+            lock (this._mapSecuritiesCount) this._mapPhaseRequests.AddOrUpdate(stock, key =>
             {
                 requestCount =
                     this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol =>
@@ -670,7 +670,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         /// </summary>
         public void UnsubscribeBid(IStock stock, IMarketUpdateBid callback)
         {
-            this._mapBidRequests.AddOrUpdate(stock, key =>
+            lock (this._mapSecuritiesCount) this._mapBidRequests.AddOrUpdate(stock, key =>
             {
                 this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol =>
                 {
@@ -727,7 +727,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         /// </summary>
         public void UnsubscribeAsk(IStock stock, IMarketUpdateAsk callback)
         {
-            this._mapAskRequests.AddOrUpdate(stock, key =>
+            lock (this._mapSecuritiesCount) this._mapAskRequests.AddOrUpdate(stock, key =>
             {
                 this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol =>
                 {
@@ -782,7 +782,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         /// </summary>
         public void UnsubscribeLast(IStock stock, IMarketUpdateLast callback)
         {
-            this._mapLastRequests.AddOrUpdate(stock, key =>
+            lock (this._mapSecuritiesCount) this._mapLastRequests.AddOrUpdate(stock, key =>
             {
                 this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol =>
                 {
@@ -837,7 +837,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         /// </summary>
         public void UnsubscribePhase(IStock stock, IMarketUpdatePhase callback)
         {
-            this._mapPhaseRequests.AddOrUpdate(stock, key =>
+            lock (this._mapSecuritiesCount) this._mapPhaseRequests.AddOrUpdate(stock, key =>
             {
                 this._mapSecuritiesCount.AddOrUpdate(key.Symbol, symbol =>
                 {
