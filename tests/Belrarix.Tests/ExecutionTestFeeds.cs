@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Threading;
 using Belrarix.Feeds.Finance.MarketData;
 using Belrarix.Feeds.Finance.Trading;
 using Belrarix.Objects.Finance.Assets.Stock;
@@ -11,13 +12,16 @@ namespace Belrarix.Tests
 {
     /// <summary>
     /// A trading feed that answers nothing itself: the test takes each order sent and drives its
-    /// updates. While Refuse holds a message, submissions are refused with it.
+    /// updates. While Refuse holds a message, submissions are refused with it, and cancels while
+    /// RefuseCancel does; OnCancel runs on each cancel before it is answered.
     /// </summary>
     public class ScriptedTradingFeed : ITradingFeedAdaptor
     {
         private readonly BlockingCollection<Tuple<Order, IOrderEvent>> _sent = new BlockingCollection<Tuple<Order, IOrderEvent>>();
         public readonly ConcurrentQueue<Order> Cancels = new ConcurrentQueue<Order>();
         public string Refuse;
+        public string RefuseCancel;
+        public Action<Order> OnCancel;
 
         public event Action OnTradingFeedShutdown;
         public string FeedName { get { return "ScriptedTradingFeed"; } }
@@ -45,9 +49,10 @@ namespace Belrarix.Tests
 
         public bool TryCancelOrder(Order order, out string message)
         {
-            Cancels.Enqueue(order);
-            message = "PendingCancel";
-            return true;
+            if (OnCancel != null) OnCancel(order);
+            if (RefuseCancel == null) Cancels.Enqueue(order);
+            message = RefuseCancel ?? "PendingCancel";
+            return RefuseCancel == null;
         }
 
         public bool TryGetOrder(string clientOrderId, out Order order)
@@ -77,6 +82,18 @@ namespace Belrarix.Tests
             T item;
             if (!items.TryTake(out item, TimeSpan.FromSeconds(5))) throw new TimeoutException(timeout);
             return item;
+        }
+
+        /// <summary>
+        /// Runs the action on a new thread and returns once it has ended or is waiting, e.g. on a
+        /// lock the caller holds, for up to 5 s. The caller joins the thread returned.
+        /// </summary>
+        public static Thread Contend(Action action)
+        {
+            var thread = new Thread(() => action());
+            thread.Start();
+            SpinWait.SpinUntil(() => (thread.ThreadState & (ThreadState.WaitSleepJoin | ThreadState.Stopped)) != 0, 5000);
+            return thread;
         }
     }
 

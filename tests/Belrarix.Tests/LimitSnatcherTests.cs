@@ -51,6 +51,9 @@ namespace Belrarix.Tests
             Assert.False(snatcher.Snatch("ACC1", _listing, true, 50m, 100, out message));
             Assert.Equal("Disconnected", message);
             feed.Next();
+            Assert.False(snatcher.Snatch("ACC1", _listing, true, 50m, 100, Destinations.CHIX_EU, out message));
+            Assert.Equal("Disconnected", message);
+            feed.Next();
             feed.Refuse = null;
             Assert.True(snatcher.Snatch("ACC1", _listing, true, 50m, 100, Destinations.CHIX_EU, out message));
             Order first = feed.Next().Item1;

@@ -108,5 +108,52 @@ namespace Belrarix.Tests
             Assert.True(feed.IsIdle);
             Assert.Equal(0u, filler.QuantityFilled);
         }
+
+        /// <summary>
+        /// A reject that is not a too-late cancel ends the order: what it filled counts, and the
+        /// rest goes out as a new order that is cancelled in its turn.
+        /// </summary>
+        [Fact]
+        public void ARejectAfterACancelAndAPartFillResendsTheRestAndCancelsIt()
+        {
+            var feed = new ScriptedTradingFeed();
+            var filler = new MarketFillOrder(feed, this, TwoListings("GSK.LN"), "ACC1", true, 100, 300, Order.TimeInForce.Day);
+            filler.Start();
+
+            Order first = feed.Next().Item1;
+            filler.OrderUpdate(first, Order.Status.New);
+            first.QuantityFilled = 100;
+            first.PriceAverage = 100m;
+            first.Text = "RejectReasonOrderNotFound - Unknown order";
+            filler.OrderUpdate(first, Order.Status.Rejected);
+
+            Order second = feed.Next().Item1;
+            Assert.Equal(200u, second.Quantity);
+            filler.OrderUpdate(second, Order.Status.New);
+            Assert.Equal(new[] { first, second }, feed.Cancels);
+            second.QuantityFilled = 200;
+            second.PriceAverage = 100m;
+            filler.OrderUpdate(second, Order.Status.Canceled);
+            Assert.Equal("completed", Outcome());
+            Assert.Equal(300u, filler.QuantityFilled);
+        }
+
+        [Fact]
+        public void NothingIsSentOnceTheSixthCancelRefusalFailsTheFill()
+        {
+            var feed = new ScriptedTradingFeed { RefuseCancel = "Couldn't get a lock on order callback" };
+            var filler = new MarketFillOrder(feed, this, TwoListings("AZN.LN"), "ACC1", false, 100, 300, Order.TimeInForce.Day);
+            filler.Start();
+
+            Order first = feed.Next().Item1;
+            for (int i = 0; i < 6; i++)
+                filler.OrderUpdate(first, Order.Status.Updated);
+            Assert.Equal("failed", Outcome());
+            first.QuantityFilled = 100;
+            first.PriceAverage = 100m;
+            filler.OrderUpdate(first, Order.Status.Canceled);
+            Assert.True(feed.IsIdle);
+            Assert.Equal(100u, filler.QuantityFilled);
+        }
     }
 }

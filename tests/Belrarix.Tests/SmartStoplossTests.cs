@@ -16,16 +16,21 @@ using Xunit;
 namespace Belrarix.Tests
 {
     /// <summary>
-    /// The push feed's prices are sent only while no fill is being reported on that stock, since
-    /// the stock drops a contended tick.
+    /// A price the push feed sends while a fill is being reported on that stock waits for the
+    /// report to end.
     /// </summary>
     public class SmartStoplossTests : ISmartStoplossCallback
     {
         private readonly BlockingCollection<string> _events = new BlockingCollection<string>();
+        private Action _duringFill;
 
         public string Id { get { return "SmartStoplossTests"; } }
         void ISmartStoplossCallback.OnSmartStoplossComplete(SmartStoplossOrder order) { _events.Add("complete"); }
-        void ISmartStoplossCallback.OnSmartStoplossFill(SmartStoplossOrder order) { _events.Add("fill " + order.ExitOrder.QuantityFilled + "@" + order.ExitOrder.PriceAverage); }
+        void ISmartStoplossCallback.OnSmartStoplossFill(SmartStoplossOrder order)
+        {
+            _events.Add("fill " + order.ExitOrder.QuantityFilled + "@" + order.ExitOrder.PriceAverage);
+            if (_duringFill != null) _duringFill();
+        }
 
         private string Next() { return _events.Wait("no stoploss event"); }
 
@@ -109,6 +114,30 @@ namespace Belrarix.Tests
             Assert.Equal("complete", Next());
             Assert.False(longStop.ExitOrder.IsBuy);
             Assert.Equal("Disconnected", longStop.ExitOrder.Text);
+        }
+
+        [Fact]
+        public void ABidDuringAFillReportStillReachesTheStop()
+        {
+            var feed = new PushMarketFeed();
+            var trading = new ScriptedTradingFeed();
+            var manager = new SmartStoplossManagement(feed, trading);
+            StockListing listing = NewListing("BP.LN");
+            manager.CreateSmartStoploss(new Strategy(listing.Security), this, "ACC1", listing, false, 90, 105, 200);
+            SmartStoplossOrder longStop = manager.CreateSmartStoploss(new Strategy(listing.Security), this, "ACC1", listing, true, 110, 95, 300);
+            feed.Ask(listing.Security, 105);
+            Tuple<Order, Feeds.Finance.Trading.IOrderEvent> shortExit = trading.Next();
+
+            Thread bid = null;
+            _duringFill = () => bid = Waiting.Contend(() => feed.Bid(listing.Security, 95));
+            shortExit.Item1.QuantityFilled = 100;
+            shortExit.Item2.OrderUpdate(shortExit.Item1, Order.Status.FilledPartial);
+            bid.Join();
+
+            Order longExit = trading.Next().Item1;
+            Assert.Same(longStop.ExitOrder, longExit);
+            Assert.Equal(95m, longExit.Price);
+            Assert.Equal(300u, longExit.Quantity);
         }
     }
 }

@@ -199,5 +199,28 @@ namespace Belrarix.Tests
             }
             Assert.Equal(0, view.Position);
         }
+
+        /// <summary>
+        /// A bid that comes while a new band cancels the collar's orders places none, so a collar
+        /// switched off leaves nothing resting.
+        /// </summary>
+        [Fact]
+        public void ABidDuringABandChangePlacesNothing()
+        {
+            var feed = new PushMarketFeed();
+            var trading = new ScriptedTradingFeed();
+            SpikeArbManagement manager = NewManager(feed, trading);
+            StockSecurity security = NewSecurity("RIO.LN", ExchangeMIC.XLON);
+            Add(manager, security, false, false, true);
+            feed.Bid(security, 100);
+            Assert.Equal(new[] { "XLON Limit Buy 10101@99" }, Sent(trading, 1));
+
+            Thread bid = null;
+            trading.OnCancel = order => { trading.OnCancel = null; bid = Waiting.Contend(() => feed.Bid(security, 102)); };
+            Add(manager, security, false, false, false);
+            bid.Join();
+            Assert.Equal(new[] { "XLON Limit Buy 10101@99" }, Cancelled(trading));
+            Assert.True(trading.IsIdle);
+        }
     }
 }

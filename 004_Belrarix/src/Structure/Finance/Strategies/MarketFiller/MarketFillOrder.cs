@@ -24,7 +24,7 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
     {
         /// <summary>
         /// Submit rejections, order rejections and cancel failures share this one counter; the
-        /// sixth of any mix fails the order.
+        /// sixth of any mix fails the order, and no order is sent after that.
         /// </summary>
         private const int MAX_RETRIES = 6;
 
@@ -122,8 +122,8 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
             lock (_lock)
             {
                 // Loop exits on the first accepted submission; further rounds are driven by
-                // OrderUpdate calling back in.
-                while (_quantityRemaining != 0)
+                // OrderUpdate calling back in, until the order fails.
+                while (_quantityRemaining != 0 && _retiresCount < MAX_RETRIES)
                 {
                     // After the last listing the index wraps and the multiplier rises, e.g. with
                     // two listings the third attempt is priced one tick away from start, the fifth
@@ -278,6 +278,10 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
                         if (_quantityRemaining != 0)
                         {
                             _retiresCount++;
+                            // Only a TooLateToCancel reject leaves the order live to fill on, so
+                            // any other takes what the order filled now.
+                            if (order.QuantityFilled != 0 && !order.Text.Contains("TooLateToCancel"))
+                                RegisterFill(order.QuantityFilled, (double)order.PriceAverage);
                             if (_retiresCount >= MAX_RETRIES && _quantityRemaining != 0)
                             {
                                 Log.Error("{0}|OrderUpdate Order rejected, failing due to too many retries Order({1}) Text({2})", _orderId, order.ToString(), order.Text);
@@ -299,6 +303,7 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
                             {
                                 Log.Debug("{0}|OrderUpdate MarketFiller requires another {1}", _orderId, _quantityRemaining);
                                 _order = null;
+                                _isCancelPending = false;
                                 GoFill();
                             }
                         } else

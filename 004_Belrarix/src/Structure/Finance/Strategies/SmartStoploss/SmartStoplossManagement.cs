@@ -25,15 +25,14 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
 			SmartStoplossOrder order = null;
 
 			// AddOrUpdate may run either delegate more than once when threads race for the same
-			// stock, so an order can be built and added to a holder that is then discarded. The
-			// last run sets the returned order.
+			// stock, so an order can be built for a holder that is then discarded. The last run
+			// sets the returned order, and only then is it added to the holder kept, which
+			// subscribes to the feeds for its first order.
 			_mapStocks.AddOrUpdate(stock, key =>
 			{
 				SmartStoplossStock smartStock = new SmartStoplossStock(this, key);
 
 				order = new SmartStoplossOrder(smartStock, strategy, account, isBuy, priceTarget, priceStop, quantity);
-
-				smartStock.AddOrder(order, callback);
 
 				return smartStock;
 			}
@@ -41,9 +40,8 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
 			   {
 				order = new SmartStoplossOrder(value, strategy, account, isBuy, priceTarget, priceStop, quantity);
 
-				value.AddOrder(order, callback);
 				return value;
-			   });
+			   }).AddOrder(order, callback);
 
 			// Always set, since AddOrUpdate runs one delegate.
 			return order;

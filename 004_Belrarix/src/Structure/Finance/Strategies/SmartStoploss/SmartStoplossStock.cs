@@ -104,13 +104,13 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
 
         
         /// <summary>
-        /// Bid ticks go only to active buy orders. If another thread holds _lock, the tick is
-        /// dropped, and Debug.WriteLine reports this only in debug builds. PLINQ may run each
-        /// order's handler on other threads in parallel while the calling thread holds the lock.
+        /// Bid ticks go only to active buy orders. If another thread holds _lock, the tick waits
+        /// for it. PLINQ may run each order's handler on other threads in parallel while the
+        /// calling thread holds the lock.
         /// </summary>
         public void OnPriceBid(IStock stock, PriceVolume bid)
         {
-            if (Monitor.TryEnter(_lock))
+            if (Monitor.TryEnter(_lock, Timeout.Infinite))
             {
                 try
                 {
@@ -127,11 +127,11 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
             }
         }
         /// <summary>
-        /// Ask ticks go only to active sell orders. Contention drops the tick, as with bids.
+        /// Ask ticks go only to active sell orders. A contended tick waits, as with bids.
         /// </summary>
         public void OnPriceAsk(IStock stock, PriceVolume ask)
         {
-            if (Monitor.TryEnter(_lock))
+            if (Monitor.TryEnter(_lock, Timeout.Infinite))
             {
                 try
                 {
@@ -153,7 +153,7 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
         /// </summary>
         public void OnPriceLast(IStock stock, PriceVolume last)
         {
-            if (Monitor.TryEnter(_lock))
+            if (Monitor.TryEnter(_lock, Timeout.Infinite))
             {
                 try
                 {
@@ -172,11 +172,11 @@ namespace Belrarix.Structure.Finance.Strategies.SmartStoploss
 
 
         /// <summary>
-        /// Phase changes reach every active order. The change is dropped if _lock is contended.
+        /// Phase changes reach every active order. The change waits if _lock is contended.
         /// </summary>
         public void OnPhaseChange()
         {
-            if (Monitor.TryEnter(_lock))
+            if (Monitor.TryEnter(_lock, Timeout.Infinite))
             {
                 try
                 {

@@ -77,10 +77,12 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb {
           }
           else if (_isEnabled && !value)
           {
-            StopStrategy();
+            // As with IsAuction, the flag is cleared before cancelling, so a tick that sees it
+            // set has ended before the cancel and one after places nothing.
             _locker.EnterWriteLock();
             _isEnabled = false;
             _locker.ExitWriteLock();
+            StopStrategy();
           }
         }
         finally
@@ -312,9 +314,8 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb {
     /// </summary>
     internal void SetCollar(double percentage, double value, double window)
     {
-      // Orders are cancelled before the write lock is taken, so the new settings never apply to
-      // orders still resting at the old ones.
-      StopStrategy();
+      // The leg is disabled under the write lock before its orders are cancelled, so no tick
+      // re-places them at the old settings and none rests at them.
       _locker.EnterWriteLock();
       _isEnabled = false;
       _percentage = percentage;
@@ -323,6 +324,7 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb {
       _priceBuy = 0;
       _priceSell = 0;
       _locker.ExitWriteLock();
+      StopStrategy();
     }
 
     /// <summary>
