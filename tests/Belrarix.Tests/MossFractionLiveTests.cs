@@ -61,16 +61,18 @@ namespace Belrarix.Tests
 
         /// <summary>
         /// Settings 70/30/5/14/1.5 (SterlingTestData's): the 08:00 price fills the bars at 100 and
-        /// the 08:15 one counts 15 bars, past BollyPeriod. RSI is gains / (gains + losses) of the
-        /// one-minute closes: 08:16 reads -10, RSI 0, oversold (Phase1 at 80); 08:17 adds -10, +5:
-        /// 20 (Phase2); 08:18 adds -15: 12.5, 20 - 0 >= 5 (Phase3 at 70); 08:19 adds +10: 30, up
-        /// 5 / 2 and 70 below 80, so it buys 1000 / 70 = 14 at 80. Mirrored (200 - p) the RSI
-        /// reads 100, 80, 87.5, 70 and it sells 1000 / 130 = 7 at 120.
+        /// the 08:15 one counts 15 bars, past BollyPeriod. Each later tick opens a bar and reads
+        /// the RSI of the bars closed before it, gains / (gains + losses) of the one-minute closes:
+        /// 08:16 reads -10, RSI 0, oversold (Phase1); 08:17 adds -10: 0, a new low at 85; 08:18
+        /// adds +5: 20 (Phase2); 08:19 adds -15: 12.5, 20 - 0 >= 5 (Phase3 at 71.25); 08:20 adds
+        /// +1.25: 15.15, up 5 / 2.0 and 71.25 below 85, so it buys 1000 / 71.25 = 14 at 80.
+        /// Mirrored (200 - p) the RSI reads 100, 100, 80, 87.5, 84.85 and it sells
+        /// 1000 / 128.75 = 7 at 120.
         /// </summary>
         private static void TakeToEntry(IMarketUpdateLast stock, IStock security, bool mirrored)
         {
-            int[] minutes = { 0, 15, 16, 17, 18, 19 };
-            double[] prices = { 100, 90, 80, 85, 70, 80 };
+            int[] minutes = { 0, 15, 16, 17, 18, 19, 20 };
+            double[] prices = { 100, 90, 80, 85, 70, 71.25, 80 };
             for (int i = 0; i < minutes.Length; i++)
             {
                 Last(stock, security, minutes[i], mirrored ? 200 - prices[i] : prices[i]);
@@ -120,6 +122,68 @@ namespace Belrarix.Tests
             Assert.True(SpinWait.SpinUntil(() => stock.Phase == MossStock.Phases.BuildingData, 5000));
             Assert.Equal(0, summary.Position);
             Assert.Equal(-133, summary.RealPL, 9);
+        }
+
+        /// <summary>
+        /// The buy of 14 at 80, filled by the test. The feed refuses unit 1's exit at the average,
+        /// which disables the stock, but it stays Triggered and unit 2 still sells at 75.
+        /// </summary>
+        [Fact]
+        public void MossKeepsTheOtherUnitExitingWhenOneUnitFails()
+        {
+            var trading = new ScriptedTradingFeed();
+            var data = NewData();
+            StockSecurity vod = data.Stocks["VOD.LN"];
+            MossStock stock = NewManager(trading).AddOrUpdate(Guid.NewGuid(), vod, "LQA001", 1000, 70, 30, 5, 14, 1.5);
+            stock.IsEnabled = true;
+            TakeToEntry(stock, vod, false);
+            Tuple<Order, IOrderEvent> entry = trading.Next();
+            entry.Item1.QuantityFilled = 14;
+            entry.Item1.PriceAverage = 80m;
+            entry.Item2.OrderUpdate(entry.Item1, Order.Status.Filled);
+
+            Last(stock, vod, 33, 60);
+            trading.Refuse = "Refused";
+            Last(stock, vod, 40, 75);
+            Assert.Equal(66m, trading.Next().Item1.Price);
+            while (!trading.IsIdle) trading.Next();
+            Assert.False(stock.IsEnabled);
+            Assert.Equal(MossStock.Phases.Triggered, stock.Phase);
+
+            trading.Refuse = null;
+            Last(stock, vod, 54, 75);
+            Assert.Equal(75m, trading.Next().Item1.Price);
+        }
+
+        /// <summary>
+        /// The pattern completes on a disabled Moss, on a FractionLive whose entry the feed
+        /// refuses, and on a Moss whose entry fills nothing: none is left Triggered.
+        /// </summary>
+        [Fact]
+        public void AnEntryNotTakenLeavesThePatternUntriggered()
+        {
+            var trading = new ScriptedTradingFeed();
+            var data = NewData();
+            StockSecurity vod = data.Stocks["VOD.LN"];
+            MossStock disabled = NewManager(trading).AddOrUpdate(Guid.NewGuid(), vod, "LQA001", 1000, 70, 30, 5, 14, 1.5);
+            TakeToEntry(disabled, vod, false);
+            Assert.True(trading.IsIdle);
+            Assert.NotEqual(MossStock.Phases.Triggered, disabled.Phase);
+
+            var refusing = new ScriptedTradingFeed { Refuse = "Refused" };
+            FractionStock refused = new FractionManagement(new RandomMarketSimulator(), refusing)
+                .AddOrUpdate(Guid.NewGuid(), vod, "LQA001", 1000, 70, 30, 5, 14, 1.5);
+            refused.IsEnabled = true;
+            TakeToEntry(refused, vod, true);
+            refusing.Next();
+            Assert.NotEqual(FractionStock.Phases.Triggered, refused.Phase);
+
+            MossStock unfilled = NewManager(trading).AddOrUpdate(Guid.NewGuid(), vod, "LQA001", 1000, 70, 30, 5, 14, 1.5);
+            unfilled.IsEnabled = true;
+            TakeToEntry(unfilled, vod, false);
+            Tuple<Order, IOrderEvent> entry = trading.Next();
+            entry.Item2.OrderUpdate(entry.Item1, Order.Status.Canceled);
+            Assert.Equal(MossStock.Phases.BuildingData, unfilled.Phase);
         }
 
         [Fact]

@@ -434,7 +434,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                                 _triggerBarCount = 0;
                                 // The RSI is taken on the bar that has just closed (barIndex - 1),
                                 // so the still-forming bar does not move it. The Phase1 to Phase4
-                                // branch below uses barIndex instead.
+                                // branch below does the same.
                                 RSI = _bars.GetRSI(barIndex - 1, _bollyPeriod, OHLCMinuteBars.Data.Close);
                             }
                             double high;
@@ -462,7 +462,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                             {
                                 _barIndex = barIndex;
                                 _triggerBarCount++;
-                                RSI = _bars.GetRSI(barIndex, _bollyPeriod, OHLCMinuteBars.Data.Close);
+                                RSI = _bars.GetRSI(barIndex - 1, _bollyPeriod, OHLCMinuteBars.Data.Close);
                                 // Once a pattern has started, the fixed 60/40 cutoffs keep it
                                 // alive instead of the configurable top and bottom. RSI between 40
                                 // and 60 drops it back to Analysing.
@@ -598,8 +598,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                         if (_phase3Price < _phase1Price)
                         {
                             EnterLong(price);
-                            Phase = Phases.Triggered;
-                            return true;
+                            return _phase == Phases.Triggered;
                         }
                         else
                         {
@@ -639,8 +638,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                             if (_phase3Price < _phase1Price)
                             {
                                 EnterLong(price);
-                                Phase = Phases.Triggered;
-                                return true;
+                                return _phase == Phases.Triggered;
                             }
                             else
                             {
@@ -723,8 +721,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                         if (_phase3Price > _phase1Price)
                         {
                             EnterShort(price);
-                            Phase = Phases.Triggered;
-                            return true;
+                            return _phase == Phases.Triggered;
                         }
                         else
                         {
@@ -764,8 +761,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                             if (_phase3Price > _phase1Price)
                             {
                                 EnterShort(price);
-                                Phase = Phases.Triggered;
-                                return true;
+                                return _phase == Phases.Triggered;
                             }
                             else
                             {
@@ -780,8 +776,8 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
         private void EnterLong(double price)
         {
             // The phase check stops a second entry while a snatch is already live. A disabled
-            // strategy still runs the pattern logic but places no order. Note that the callers set
-            // Triggered even when this returns without ordering.
+            // strategy still runs the pattern logic but places no order, and the phase is left as
+            // it was.
             if (_isEnabled && Phase != Phases.Triggered)
             {
                 // Units are the cash unit value divided by the phase-3 price in the currency's
@@ -937,10 +933,15 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                 // This goes through IsEnabled, so it re-enters _lock on the same thread. That is
                 // allowed because Monitor locks are reentrant.
                 IsEnabled = false;
-                // Dropping the count to one bar short of ready means that after re-enabling, one
-                // new bar is needed before analysis resumes.
-                _barsInitCount--;
-                Phase = Phases.FillFailure;
+                // Triggered is left only once neither unit is open, so the other unit keeps its
+                // exit updates.
+                if (_triggeredUnit1 == null && _triggeredUnit2 == null)
+                {
+                    // Dropping the count to one bar short of ready means that after re-enabling, one
+                    // new bar is needed before analysis resumes.
+                    _barsInitCount--;
+                    Phase = Phases.FillFailure;
+                }
             }
         }
 
@@ -954,6 +955,13 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             // This is called outside _lock. The assert expects no units from an earlier trigger to
             // still be live, because both fields are overwritten here.
             System.Diagnostics.Debug.Assert(snatcher == _entryOrder && _triggeredUnit1 == null && _triggeredUnit2 == null);
+            // An IOC entry that filled nothing holds no position, so as on a rejection the
+            // strategy goes back to warm-up.
+            if (order.QuantityFilled == 0)
+            {
+                Phase = Phases.BuildingData;
+                return;
+            }
             // Integer halving puts any odd share on unit 2, which takes the remainder below. A
             // fill of 401 gives unit 1 200 shares and unit 2 201 shares.
             var value = order.QuantityFilled / 2;

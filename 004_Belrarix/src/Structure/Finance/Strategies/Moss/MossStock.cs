@@ -431,7 +431,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                                 _triggerBarCount++;
                                 // The phases advance only once per new bar, never per tick. So
                                 // each phase test compares one bar's RSI with the last.
-                                RSI = _bars.GetRSI(barIndex, _bollyPeriod, OHLCMinuteBars.Data.Close);
+                                RSI = _bars.GetRSI(barIndex - 1, _bollyPeriod, OHLCMinuteBars.Data.Close);
 
                                 if (_rsi >= RSI_RESISTANCE_CUTOFF)
                                 {
@@ -580,8 +580,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                         if (_phase3Price < _phase1Price) // The last bottom was higher than low so we should enter long as we are bouncing off phase 1 price
                         {
                             EnterLong(price);
-                            Phase = Phases.Triggered;
-                            return true;
+                            return _phase == Phases.Triggered;
                         }
                         else // The last bottom was lower than the last low so don't enter
                         {
@@ -625,8 +624,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                             if (_phase3Price < _phase1Price) // The last bottom was higher than low so we should enter long as we are bouncing off phase 1 price
                             {
                                 EnterLong(price);
-                                Phase = Phases.Triggered;
-                                return true;
+                                return _phase == Phases.Triggered;
                             }
                             else // The phase 3 bottom was lower than the last low so don't enter
                             {
@@ -731,8 +729,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                         if (_phase3Price > _phase1Price) // The last peak  was higher than high so we should enter short as we have fallen again
                         {
                             EnterShort(price);
-                            Phase = Phases.Triggered;
-                            return true;
+                            return _phase == Phases.Triggered;
                         }
                         else // The last peak was lower than the last high so don't enter
                         {
@@ -775,8 +772,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                             if (_phase3Price > _phase1Price) // The last peak was higher than high so we should enter short as we are bouncing off phase 1 price
                             {
                                 EnterShort(price);
-                                Phase = Phases.Triggered;
-                                return true;
+                                return _phase == Phases.Triggered;
                             }
                             else // The phase 3 peak was lower than the last high so don't enter
                             {
@@ -901,10 +897,15 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                 // same way as BuildingData.
                 IsEnabled = false;
 
-                //Hack so that we can see the entry order of the next bar start being the start of the next bar to enter, rather than 2 bars along
-                _barsInitCount--;
+                // Triggered is left only once neither unit is open, so the other unit keeps its
+                // exit updates.
+                if (_triggeredUnit1 == null && _triggeredUnit2 == null)
+                {
+                    //Hack so that we can see the entry order of the next bar start being the start of the next bar to enter, rather than 2 bars along
+                    _barsInitCount--;
 
-                Phase = Phases.FillFailure;
+                    Phase = Phases.FillFailure;
+                }
             }
         }
 
@@ -920,6 +921,14 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
             // Both units are expected to be clear when an entry fills, so a fill cannot overwrite
             // live units.
             Debug.Assert(snatcher == _entryOrder && _triggeredUnit1 == null && _triggeredUnit2 == null);
+
+            // An IOC entry that filled nothing holds no position, so as on a rejection the
+            // strategy goes back to warm-up.
+            if (order.QuantityFilled == 0)
+            {
+                Phase = Phases.BuildingData;
+                return;
+            }
 
             // Split the filled order into 2 units
             uint unitQuantityFilled = order.QuantityFilled / 2;
