@@ -156,7 +156,7 @@ namespace Belrarix.Structure.Finance.Strategies
                         }
 
                         // Compute total unrealised Profit & Loss.
-                        UnrealPL = _entryValue + ((unit.EntryActual / _divisor) * _position);
+                        UnrealPL = _entryValue + ((unit.ExitActual / _divisor) * _position);
 
                         // Sum closed units Profit & Loss.
                         RealPL = RealPL + unit.Profit;

@@ -161,13 +161,13 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                 lock (_lock)
                 {
                     _isEnabled = value;
-                }
-                // Re-enabling after a fill failure restarts the warm-up phase directly, without
-                // using the Phase setter, so no notification is raised for it.
-                if (value && _phase == Phases.FillFailure)
-                {
-                    Log.Info("{0}|{1}|IsEnabled User has re-enabled after a fill failure", bt, _settings);
-                    _phase = Phases.BuildingData;
+                    // Re-enabling after a fill failure restarts the warm-up phase, under the lock
+                    // the ticks take.
+                    if (value && _phase == Phases.FillFailure)
+                    {
+                        Log.Info("{0}|{1}|IsEnabled User has re-enabled after a fill failure", bt, _settings);
+                        Phase = Phases.BuildingData;
+                    }
                 }
                 Log.Info("{0}|{1}|IsEnabled {2} ", bt, _settings, value ? "enabled" : "disabled");
                 NotifyPropertyChanged("IsEnabled");
@@ -354,11 +354,11 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
         }
         private void NotifyPropertyChanged(string propertyName)
         {
-            // eh is read twice here. A handler removed between the null check and the call can
-            // still leave it null.
-            if (eh != null)
+            // eh is read once, so a handler removed meanwhile cannot leave it null for the call.
+            PropertyChangedEventHandler handler = eh;
+            if (handler != null)
             {
-                eh(this, new PropertyChangedEventArgs(propertyName));
+                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
@@ -590,7 +590,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                         _phase3Price = price;
                         // don't change phase, we're still looking for it to come back up
                     }
-                    else if (_rsi - _phase3RSI >= _rsiRetrace / 2) // has the RSI risen again by the half range?
+                    else if (_rsi - _phase3RSI >= _rsiRetrace / 2.0) // has the RSI risen again by the half range?
                     {
                         _phase4RSI = _rsi;
                         // A long entry needs a divergence: the second price low is below the first
@@ -633,7 +633,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                         _phase4RSI = _rsi;
                         // The rise is measured from the second trough (_phase3RSI), which is kept
                         // unchanged while in Phase4.
-                        if (_phase4RSI - _phase3RSI >= _rsiRetrace / 2) // has the RSI risen again by the half range?
+                        if (_phase4RSI - _phase3RSI >= _rsiRetrace / 2.0) // has the RSI risen again by the half range?
                         {
                             if (_phase3Price < _phase1Price)
                             {
@@ -713,7 +713,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                         _phase3RSI = _rsi;
                         _phase3Price = price;
                     }
-                    else if (_phase3RSI - _rsi >= _rsiRetrace / 2) // has the RSI fallen again by the half range?
+                    else if (_phase3RSI - _rsi >= _rsiRetrace / 2.0) // has the RSI fallen again by the half range?
                     {
                         _phase4RSI = _rsi;
                         // A short entry needs the second price high above the first while the RSI
@@ -754,9 +754,9 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                     else
                     {
                         _phase4RSI = _rsi;
-                        // The fall is measured from the second peak, with the same integer halving
-                        // of the retrace.
-                        if (_phase3RSI - _phase4RSI >= _rsiRetrace / 2) // has the RSI fallen again by the half range?
+                        // The fall is measured from the second peak, with the same halving of the
+                        // retrace.
+                        if (_phase3RSI - _phase4RSI >= _rsiRetrace / 2.0) // has the RSI fallen again by the half range?
                         {
                             if (_phase3Price > _phase1Price)
                             {

@@ -110,14 +110,16 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
             set
             {
                 lock (_lock)
+                {
                     _isEnabled = value;
 
-                // Re-enabling is the only way out of FillFailure apart from the warm-up path in
-                // OnPriceLast. It restarts bar counting from BuildingData.
-                if (value && _phase == Phases.FillFailure)
-                {
-                    Log.Info("{0}|{1}|IsEnabled User has re-enabled after a fill failure", _security, _settings);
-                    _phase = Phases.BuildingData;
+                    // Re-enabling is the only way out of FillFailure apart from the warm-up path in
+                    // OnPriceLast. It restarts bar counting from BuildingData.
+                    if (value && _phase == Phases.FillFailure)
+                    {
+                        Log.Info("{0}|{1}|IsEnabled User has re-enabled after a fill failure", _security, _settings);
+                        Phase = Phases.BuildingData;
+                    }
                 }
                 Log.Info("{0}|{1}|IsEnabled {2} ", _security, _settings, (value == true ? "enabled" : "disabled"));
                 NotifyPropertyChanged("IsEnabled");
@@ -299,9 +301,10 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
 
         private void NotifyPropertyChanged(string propertyName)
         {
-            if (PropertyChanged != null)
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
             {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
@@ -572,7 +575,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                         _phase3Price = price;
                         return false; // Stay in phase 3
                     }
-                    else if (_rsi - _phase3RSI >= _rsiRetrace / 2) // we've bounced upwards significantly
+                    else if (_rsi - _phase3RSI >= _rsiRetrace / 2.0) // we've bounced upwards significantly
                     {
                         _phase4RSI = _rsi;
                         // Entry needs a lower price at Phase3 than at Phase1 while RSI has not
@@ -619,7 +622,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                         _phase4RSI = _rsi;
                         // The rise is measured from the Phase3 RSI, so several small bars can add
                         // up to the half retrace.
-                        if (_phase4RSI - _phase3RSI >= _rsiRetrace / 2) //We've bounced exceed again
+                        if (_phase4RSI - _phase3RSI >= _rsiRetrace / 2.0) //We've bounced exceed again
                         {
                             if (_phase3Price < _phase1Price) // The last bottom was higher than low so we should enter long as we are bouncing off phase 1 price
                             {
@@ -721,7 +724,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                         _phase3Price = price;
                         return false; // Stay in phase 3
                     }
-                    else if (_phase3RSI - _rsi >= _rsiRetrace / 2) // we've fallen again
+                    else if (_phase3RSI - _rsi >= _rsiRetrace / 2.0) // we've fallen again
                     {
                         _phase4RSI = _rsi;
                         // Entry needs a higher price at Phase3 than at Phase1 while RSI has not
@@ -767,7 +770,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                     {
                         _phase4RSI = _rsi;
                         // The fall is measured from the Phase3 RSI.
-                        if (_phase3RSI - _phase4RSI >= _rsiRetrace / 2) //We've plummetted down again being lower than the last peak
+                        if (_phase3RSI - _phase4RSI >= _rsiRetrace / 2.0) //We've plummetted down again being lower than the last peak
                         {
                             if (_phase3Price > _phase1Price) // The last peak was higher than high so we should enter short as we are bouncing off phase 1 price
                             {

@@ -416,13 +416,13 @@ namespace Belrarix.Structure.Finance.Strategies.Terrapin
                                     // below may then replace both with the entry channel, while
                                     // the unit keeps its ExitTarget.
                                     if (!_triggeredUnit.IsBuy &&
-                                        _bars5min.TryGetPreviousHigh(_barIndex - 1, _numExitBars, out _high))
+                                        _bars5min.TryGetPreviousHigh(_barIndex, _numExitBars, out _high))
                                     {
                                         _triggeredUnit.ExitTarget = _high;
                                         NotifyPropertyChanged("High");
                                     }
                                     else if (_triggeredUnit.IsBuy &&
-                                        _bars5min.TryGetPreviousLow(_barIndex - 1, _numExitBars, out _low))
+                                        _bars5min.TryGetPreviousLow(_barIndex, _numExitBars, out _low))
                                     {
                                         _triggeredUnit.ExitTarget = _low;
                                         NotifyPropertyChanged("Low");

@@ -385,7 +385,7 @@ namespace Belrarix.Structure.Finance.Strategies.Terrapin
                             Remaining -= caller.QuantityFilled;
 
                             if (Log.IsFatalEnabled) Log.Fatal("{0}|Terrapin exit leg partially failed we recieved only {1}@{2} leaving a difference of {3}",
-                                _logId, _quantityRemain, caller.AveragePrice);
+                                _logId, caller.QuantityFilled, caller.AveragePrice, _quantityRemain);
 
                             // immediate treat a failure to fill out the order as a critical problem
                             _caller.OnTerrapinUnitFailed(this);
