@@ -198,17 +198,17 @@ namespace Belrarix.Data.Finance
                     Phase = Phase.NORMAL
                 };
 
-                // All three listings are built with ExchangeMIC.TRAD as their exchange and are
-                // keyed under CHIX, BATE and TRAD. The last argument is 3, 1 and 2 respectively.
-                security.Listings.TryAdd(ExchangeMIC.CHIX, new StockListing(security, ExchangeMIC.TRAD, TickStatic.Default(), 3));
-                security.Listings.TryAdd(ExchangeMIC.BATE, new StockListing(security, ExchangeMIC.TRAD, TickStatic.Default(), 1));
+                // Each listing is built with the exchange it is keyed under, CHIX, BATE and TRAD.
+                // The last argument is 3, 1 and 2 respectively.
+                security.Listings.TryAdd(ExchangeMIC.CHIX, new StockListing(security, ExchangeMIC.CHIX, TickStatic.Default(), 3));
+                security.Listings.TryAdd(ExchangeMIC.BATE, new StockListing(security, ExchangeMIC.BATE, TickStatic.Default(), 1));
                 security.Listings.TryAdd(ExchangeMIC.TRAD, new StockListing(security, ExchangeMIC.TRAD, TickStatic.Default(), 2));
 
                 return security;
             }, (key, security) =>
             {
-                security.Listings.TryAdd(ExchangeMIC.CHIX, new StockListing(security, ExchangeMIC.TRAD, TickStatic.Default(), 3));
-                security.Listings.TryAdd(ExchangeMIC.BATE, new StockListing(security, ExchangeMIC.TRAD, TickStatic.Default(), 1));
+                security.Listings.TryAdd(ExchangeMIC.CHIX, new StockListing(security, ExchangeMIC.CHIX, TickStatic.Default(), 3));
+                security.Listings.TryAdd(ExchangeMIC.BATE, new StockListing(security, ExchangeMIC.BATE, TickStatic.Default(), 1));
                 security.Listings.TryAdd(ExchangeMIC.TRAD, new StockListing(security, ExchangeMIC.TRAD, TickStatic.Default(), 2));
                 return security;
             });

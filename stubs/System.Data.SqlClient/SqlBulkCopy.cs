@@ -24,6 +24,13 @@ namespace System.Data.SqlClient
 
         public string DestinationTableName { get; set; }
 
+        /// <summary>
+        /// Each write opens and closes its own connection, so there is nothing left to release.
+        /// </summary>
+        public void Close()
+        {
+        }
+
         public void WriteToServer(DataTable table)
         {
             string destination = SqlCommand.ToPostgreSql(DestinationTableName);

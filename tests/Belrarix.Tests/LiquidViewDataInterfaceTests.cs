@@ -108,5 +108,27 @@ namespace Belrarix.Tests
             Assert.Equal(new object[] { false, true, true, false, 25000m, 1.25m, 0.05m, true, 30000m },
                 new object[] { saved.IsEnabledPrimary, saved.IsEnabledChix, saved.IsEnabledBATE, saved.Band1Enabled, saved.Band1Value, saved.Band1Percent, saved.Band1Window, saved.Band2Enabled, saved.Band2Value });
         }
+
+        /// <summary>
+        /// A GBP stock and a EUR one on the same ladder: each gets it at its own scale.
+        /// </summary>
+        [Fact]
+        public void AGbpAndAnotherStockSharingATickSizeEachGetItAtTheirOwnScale()
+        {
+            string pence = NewSymbol(), euro = NewSymbol();
+            int id = Random.Shared.Next(1, int.MaxValue - 2);
+            var linq = new LiquidViewLinqDataContext();
+            int ladder = AddTick(linq, "S" + pence, true, 0m, 0.0001m, 10m, 0.0005m);
+            AddStock(linq, id, pence, "GBX", "FTSE100");
+            AddStock(linq, id + 1, euro, "EUR", "AEX");
+            AddListing(linq, id, id, pence, "XLON", ladder);
+            AddListing(linq, id + 1, id + 1, euro, "BATE", ladder);
+            AddSettings(linq, id + 1);
+
+            var stocks = new ConcurrentDictionary<string, StockSecurity>();
+            new LiquidViewDataInterface(stocks);
+            Assert.Equal(new[] { 0.01m, 0.05m, 0.0001m, 0.0005m }, new[] { stocks[pence].Listings[ExchangeMIC.XLON].TickSize.GetTickSize(999m),
+                stocks[pence].Listings[ExchangeMIC.XLON].TickSize.GetTickSize(1000m), stocks[euro].Listings[ExchangeMIC.BATE].TickSize.GetTickSize(9m), stocks[euro].Listings[ExchangeMIC.BATE].TickSize.GetTickSize(10m) });
+        }
     }
 }

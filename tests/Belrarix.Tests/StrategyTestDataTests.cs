@@ -79,6 +79,24 @@ namespace Belrarix.Tests
         }
 
         /// <summary>
+        /// With only its Chi-X and BATS venues on, LLOYl quotes on the listings of those exchanges.
+        /// </summary>
+        [Fact]
+        public void BatsReplayTestDataQuotesOnChixAndBatsAsThoseExchanges()
+        {
+            var market = new PushMarketFeed();
+            var trading = new ScriptedTradingFeed();
+            var stocks = new ConcurrentDictionary<string, StockSecurity>();
+            new BatsReplayTestData(stocks);
+            SpikeArbManagement spikeArb = NewSpikeArb(market, trading);
+
+            spikeArb.AddOrUpdate(0, stocks["LLOYl"], false, true, true, true, 10000, 1m, .1m, false, 0, 0, 0, false, 0, 0, 0, false, 0, 0, 0);
+            market.Bid(stocks["LLOYl"], 100);
+            Order first = trading.Next().Item1, second = trading.Next().Item1;
+            Assert.Equal(new[] { ExchangeMIC.CHIX, ExchangeMIC.BATE }.OrderBy(e => e), new[] { first.Listing.Exchange, second.Listing.Exchange }.OrderBy(e => e));
+        }
+
+        /// <summary>
         /// Terrapin and Dastan take ENRC.LN, left disabled.
         /// </summary>
         [Fact]

@@ -59,12 +59,14 @@ namespace Belrarix.Data.Finance.BelrarixData
     public void Dispose()
     {
       _linq.Dispose();
-      // Clearing the flag lets the background loop leave at its next check; the remaining rows are
-      // then handled under the table lock.
+      // Clearing the flag lets the background loop leave at its next check; once it has, the
+      // remaining rows are written under the table lock and the bulk copy object is closed.
       _continueBulkInsert = false;
       if (_bulkCopy != null)
       {
+        _rowDataQueueThread.Join();
         DisposeBulkCopy();
+        _bulkCopy.Close();
       }
       return;
     }
@@ -103,6 +105,9 @@ namespace Belrarix.Data.Finance.BelrarixData
 
     public DateTime BulkPriceUpdateTime { get { return _counterUpdateTimestamp; } }
 
+    // Synchronised, so producers sending their first updates at once create one bulk copy
+    // object, one table and one thread between them.
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     private void InitialiseBulkCopy()
     {
       _continueBulkInsert = true;
@@ -256,27 +261,27 @@ namespace Belrarix.Data.Finance.BelrarixData
       try
       {
         
-        // The row is built outside the lock; only the Rows.Add is serialised against the flush
-        // thread's copy-and-clear.
-        row = _dataTablePricesIntraday.NewRow();
-        row["UpdateDate"] = timeStamp.Date;
-        row["UpdateTime"] = timeStamp.TimeOfDay;
-        row["Symbol"] = symbol;
-        row["Phase"] = phase.ToString();
-        // The decimal casts throw OverflowException for NaN, infinity or values beyond decimal
-        // range; the catch turns that into a lost data point logged only at Debug level.
-        row["LastPrice"] = (decimal)lastPrice;
-        row["LastVolume"] = lastSize;
-        row["LastUpdated"] = lastUpdated;
-        row["BidPrice"] = (decimal)bidPrice;
-        row["BidVolume"] = bidSize;
-        row["BidUpdated"] = bidUpdated;
-        row["AskPrice"] = (decimal)askPrice;
-        row["AskVolume"] = askSize;
-        row["AskUpdated"] = askUpdated;
-
+        // The row is built under the lock too, as NewRow and its fields use the table's record
+        // storage that the flush thread's copy-and-clear changes.
         lock (_dataTablePricesIntraday)
         {
+          row = _dataTablePricesIntraday.NewRow();
+          row["UpdateDate"] = timeStamp.Date;
+          row["UpdateTime"] = timeStamp.TimeOfDay;
+          row["Symbol"] = symbol;
+          row["Phase"] = phase.ToString();
+          // The decimal casts throw OverflowException for NaN, infinity or values beyond decimal
+          // range; the catch turns that into a lost data point logged only at Debug level.
+          row["LastPrice"] = (decimal)lastPrice;
+          row["LastVolume"] = lastSize;
+          row["LastUpdated"] = lastUpdated;
+          row["BidPrice"] = (decimal)bidPrice;
+          row["BidVolume"] = bidSize;
+          row["BidUpdated"] = bidUpdated;
+          row["AskPrice"] = (decimal)askPrice;
+          row["AskVolume"] = askSize;
+          row["AskUpdated"] = askUpdated;
+
           _dataTablePricesIntraday.Rows.Add(row);
         }
       }
@@ -353,6 +358,8 @@ namespace Belrarix.Data.Finance.BelrarixData
             {
               Log.Error("To many attempts to bulk copy failed so stopping bulk copy"); 
               this._continueBulkInsert = false;
+              // The failed rows are kept for the write Dispose makes.
+              lock (_dataTablePricesIntraday) { _dataTablePricesIntraday.Merge(localCopyPricesIntraday); }
 
               if (OnBulkWriteFailure != null) OnBulkWriteFailure(message);
               if (OnBulkCopyShutdown != null) OnBulkCopyShutdown(message);

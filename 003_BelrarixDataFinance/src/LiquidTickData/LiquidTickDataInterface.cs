@@ -29,7 +29,7 @@ namespace Belrarix.Data.Finance.LiquidTickData
 		private DataTable _dataTableQuote;
 		private SqlBulkCopy _bulkCopy;
 		private Thread _rowDataQueueThread;
-		private bool _continueBulkInsert;
+		private volatile bool _continueBulkInsert;
 		private long _counterLasts;
 		private int _flushCounter;
 
@@ -50,9 +50,13 @@ namespace Belrarix.Data.Finance.LiquidTickData
 		public void Dispose()
 		{
 			_linq.Dispose();
-			// The loop sees this flag after at most one more one-second sleep; the thread is not
-			// joined here.
+			// Two flush passes are asked for before the loop is told to stop, so one is still left
+			// if the loop is past its flush check; the thread is joined, so the rows still queued
+			// are written before the bulk copier is closed.
+			_flushCounter = 2;
 			_continueBulkInsert = false;
+			_rowDataQueueThread.Join();
+			_bulkCopy.Close();
 		}
 
 		public event Action<int, TimeSpan> OnDatabaseWriteLasts;
@@ -86,7 +90,7 @@ namespace Belrarix.Data.Finance.LiquidTickData
 			}
 
 			// The background thread starts from the constructor and runs until Dispose clears
-			// _continueBulkInsert.
+			// _continueBulkInsert and the flushes it asks for are done.
 			if (_rowDataQueueThread == null)
 			{
 				_rowDataQueueThread = new Thread(ProcessBulkCopyQueue);
@@ -98,22 +102,24 @@ namespace Belrarix.Data.Finance.LiquidTickData
 
 		public bool QueueBulkInsertLastPrice(IStock stock, PriceVolume last)
 		{
-			// NewRow reads the table's schema outside the lock; only the Rows.Add below is locked.
-			DataRow dr = _dataTableLast.NewRow();
-			dr["UpdateDate"] = last.TimeStamp.Date;
-			dr["UpdateTime"] = last.TimeStamp.TimeOfDay;
-			dr["Symbol"] = stock.Symbol;
-			dr["LastPrice"] = (decimal)last.Price;
-			dr["LastVolume"] = last.Volume;
-			dr["Phase"] = stock.Phase.ToString();
-
 			try
 			{
 				if (_continueBulkInsert)
 				{
 					// A row is queued only while the loop is running; after Dispose new prices are
-					// silently dropped.
-					lock (_dataTableLast) { _dataTableLast.Rows.Add(dr); }
+					// silently dropped. The row is built under the lock too, as NewRow and its
+					// fields use the table's record storage that the loop copies and clears.
+					lock (_dataTableLast)
+					{
+						DataRow dr = _dataTableLast.NewRow();
+						dr["UpdateDate"] = last.TimeStamp.Date;
+						dr["UpdateTime"] = last.TimeStamp.TimeOfDay;
+						dr["Symbol"] = stock.Symbol;
+						dr["LastPrice"] = (decimal)last.Price;
+						dr["LastVolume"] = last.Volume;
+						dr["Phase"] = stock.Phase.ToString();
+						_dataTableLast.Rows.Add(dr);
+					}
 				}
 			}
 			catch (Exception ex) { Log.Debug("QueueBulkInsertLastPrice Lost data point due to " + ex.ToString()); }
@@ -159,7 +165,7 @@ namespace Belrarix.Data.Finance.LiquidTickData
 			int flushCount = 0;
 			long lastFlushTime = 1;
 
-			while (_continueBulkInsert)
+			while (_continueBulkInsert || _flushCounter > 0)
 			{
 				// A flush starts when more than 50 lasts or 50 quotes are queued, when the row count
 				// has stayed the same for 120 one-second checks (about two minutes), or while

@@ -236,9 +236,8 @@ namespace Belrarix.Data.Finance.LiquidView
 
                 // Add Stock Listings
                 ExchangeMIC exchange;
-                // One tick object per tick-size name, shared by all listings in this load. Because
-                // the cache is keyed by name alone, the first price multiplier seen for a name is
-                // kept even if a later stock of another currency uses it.
+                // One tick object per tick-size name and price multiplier, shared by all listings in
+                // this load, so a GBP stock and one of another currency each get their own scale.
                 Dictionary<string, ITick> tickCache = new Dictionary<string, ITick>();
                 ITick tickCacheValue;
                 var listings = _linq.ViewInstrumentsStocksListings;
@@ -255,6 +254,7 @@ namespace Belrarix.Data.Finance.LiquidView
                             // GBP stocks are priced in pence. For example, a 0.5 tick with a lower
                             // limit of 10 becomes a tick of 50 with a limit of 1000.
                             if (security.Currency == Currency.GBP) priceMultiplier = 100;
+                            string tickKey = query.TickSize.TickSizeName + "/" + priceMultiplier;
 
                             security.Listings.AddOrUpdate(exchange,
                                 key =>
@@ -263,14 +263,14 @@ namespace Belrarix.Data.Finance.LiquidView
                                     // from this iteration.
                                     if (query.TickSize.IsDynamic)
                                     {
-                                        if (!tickCache.TryGetValue(query.TickSize.TickSizeName, out tickCacheValue))
+                                        if (!tickCache.TryGetValue(tickKey, out tickCacheValue))
                                         {
                                             tickCacheValue = new TickDynamic(
                                             query.TickSize.TickSizeName,
                                             query.TickSize.TickSizeValues.ToDictionary(
                                                 a => a.LowerPriceLimit.Value * priceMultiplier,
                                                 b => b.TickValue * priceMultiplier));
-                                            tickCache.Add(query.TickSize.TickSizeName, tickCacheValue);
+                                            tickCache.Add(tickKey, tickCacheValue);
                                         }
 
                                         return new StockListing(security, exchange, (TickDynamic)tickCacheValue)
@@ -281,12 +281,12 @@ namespace Belrarix.Data.Finance.LiquidView
                                     }
                                     else
                                     {
-                                        if (!tickCache.TryGetValue(query.TickSize.TickSizeName, out tickCacheValue))
+                                        if (!tickCache.TryGetValue(tickKey, out tickCacheValue))
                                         {
                                             tickCacheValue = new TickStatic(
                                                 query.TickSize.TickSizeName,
                                                 query.TickSize.TickSizeValues.First(a => a.TickSizeId == query.TickSizeId).TickValue * priceMultiplier);
-                                            tickCache.Add(query.TickSize.TickSizeName, tickCacheValue);
+                                            tickCache.Add(tickKey, tickCacheValue);
                                         }
 
                                         return new StockListing(security, exchange, (TickStatic)tickCacheValue)
@@ -307,26 +307,26 @@ namespace Belrarix.Data.Finance.LiquidView
                                     {
                                         if (query.TickSize.IsDynamic)
                                         {
-                                            if (!tickCache.TryGetValue(query.TickSize.TickSizeName, out tickCacheValue))
+                                            if (!tickCache.TryGetValue(tickKey, out tickCacheValue))
                                             {
                                                 tickCacheValue = new TickDynamic(
                                                 query.TickSize.TickSizeName,
                                                 query.TickSize.TickSizeValues.ToDictionary(
                                                     a => a.LowerPriceLimit.Value * priceMultiplier,
                                                     b => b.TickValue * priceMultiplier));
-                                                tickCache.Add(query.TickSize.TickSizeName, tickCacheValue);
+                                                tickCache.Add(tickKey, tickCacheValue);
                                             }
 
                                             value.TickSize = (TickDynamic)tickCacheValue;
                                         }
                                         else
                                         {
-                                            if (!tickCache.TryGetValue(query.TickSize.TickSizeName, out tickCacheValue))
+                                            if (!tickCache.TryGetValue(tickKey, out tickCacheValue))
                                             {
                                                 tickCacheValue = new TickStatic(
                                                     query.TickSize.TickSizeName,
                                                     query.TickSize.TickSizeValues.First(a => a.TickSizeId == query.TickSizeId).TickValue * priceMultiplier);
-                                                tickCache.Add(query.TickSize.TickSizeName, tickCacheValue);
+                                                tickCache.Add(tickKey, tickCacheValue);
                                             }
 
                                             value.TickSize = (TickStatic)tickCacheValue;
