@@ -353,13 +353,18 @@ namespace Belrarix.Data.Finance.BelrarixData
             // "Fail 0 of 3".
             message = string.Format("{0:O} Fail {1} of {2} for {3}", DateTime.Now, failCount, MAX_BULKCOPY_FAILURES, ex.Message);
 
+            lock (_dataTablePricesIntraday)
+            {
+              // Failed rows are merged back so they are retried with the next batch, alongside
+              // rows queued in the meantime, or by the write Dispose makes once the loop stops.
+              _dataTablePricesIntraday.Merge(localCopyPricesIntraday);
+            }
+
             // Three consecutive failures end the loop for good; any success resets failCount to 0.
             if (++failCount >= MAX_BULKCOPY_FAILURES)
             {
               Log.Error("To many attempts to bulk copy failed so stopping bulk copy"); 
               this._continueBulkInsert = false;
-              // The failed rows are kept for the write Dispose makes.
-              lock (_dataTablePricesIntraday) { _dataTablePricesIntraday.Merge(localCopyPricesIntraday); }
 
               if (OnBulkWriteFailure != null) OnBulkWriteFailure(message);
               if (OnBulkCopyShutdown != null) OnBulkCopyShutdown(message);
@@ -367,13 +372,6 @@ namespace Belrarix.Data.Finance.BelrarixData
             }
 
             if (OnBulkWriteFailure != null) OnBulkWriteFailure(message);
-
-            lock (_dataTablePricesIntraday)
-            {
-              // Failed rows are merged back so they are retried with the next batch, alongside
-              // rows queued in the meantime.
-              _dataTablePricesIntraday.Merge(localCopyPricesIntraday);
-            }
           }
           // Clears the local copy only; the shared table was already cleared, or refilled by the
           // merge, under the lock.
