@@ -6,6 +6,7 @@ using System.IO.Compression;
 using System.Text;
 using System.Threading;
 using Belrarix.Feeds.Finance.Bats.Adaptors;
+using Belrarix.Feeds.Finance.MarketData;
 using Belrarix.Objects.Finance.Assets.Stock;
 using Belrarix.Objects.Finance.Markets;
 using Belrarix.Objects.Finance.Prices;
@@ -59,6 +60,25 @@ namespace Belrarix.Tests
             other.Start();
             go(first);
             other.Join();
+        }
+
+        /// <summary>
+        /// Two callbacks subscribe to each of 2000 new stocks from two threads at once and then
+        /// unsubscribe; the feed's count of each stock must be back at 0.
+        /// </summary>
+        public static void SubscribeBidsTwiceAndCountBackToZero(IMarketFeedAdaptor feed, string prefix)
+        {
+            var counts = new ConcurrentDictionary<IStock, long>();
+            feed.OnSubscriptionRemoved += (stock, count) => counts[stock] = count;
+            TestPriceUpdates first = new TestPriceUpdates(), second = new TestPriceUpdates();
+            for (int i = 0; i < 2000; i++)
+            {
+                var stock = new StockSecurity(prefix + i, MarketMIC.XLON);
+                Run(() => feed.SubscribeBid(stock, first), () => feed.SubscribeBid(stock, second));
+                feed.UnsubscribeBid(stock, first);
+                feed.UnsubscribeBid(stock, second);
+                Assert.Equal(0, counts[stock]);
+            }
         }
     }
 
@@ -115,18 +135,7 @@ namespace Belrarix.Tests
         [Fact]
         public void TwoThreadsSubscribingOneStockAtOnceCountEachCallbackOnce()
         {
-            var adaptor = new PitchFileMarketFeedAdaptor();
-            var counts = new ConcurrentDictionary<IStock, long>();
-            adaptor.OnSubscriptionRemoved += (stock, count) => counts[stock] = count;
-            TestPriceUpdates first = new TestPriceUpdates(), second = new TestPriceUpdates();
-            for (int i = 0; i < 2000; i++)
-            {
-                var stock = new StockSecurity("S" + i, MarketMIC.XLON);
-                AtOnce.Run(() => adaptor.SubscribeBid(stock, first), () => adaptor.SubscribeBid(stock, second));
-                adaptor.UnsubscribeBid(stock, first);
-                adaptor.UnsubscribeBid(stock, second);
-                Assert.Equal(0, counts[stock]);
-            }
+            AtOnce.SubscribeBidsTwiceAndCountBackToZero(new PitchFileMarketFeedAdaptor(), "S");
         }
 
         [Fact]

@@ -202,17 +202,7 @@ namespace Belrarix.Tests
         [Fact]
         public void TwoThreadsSubscribingOneStockAtOnceCountEachCallbackOnce()
         {
-            var counts = new ConcurrentDictionary<IStock, long>();
-            _quotes.OnSubscriptionRemoved += (stock, count) => counts[stock] = count;
-            TestPriceUpdates first = new TestPriceUpdates(), second = new TestPriceUpdates();
-            for (int i = 0; i < 2000; i++)
-            {
-                var stock = new StockSecurity("STQ11." + i, MarketMIC.XLON);
-                AtOnce.Run(() => _quotes.SubscribeBid(stock, first), () => _quotes.SubscribeBid(stock, second));
-                _quotes.UnsubscribeBid(stock, first);
-                _quotes.UnsubscribeBid(stock, second);
-                Assert.Equal(0, counts[stock]);
-            }
+            AtOnce.SubscribeBidsTwiceAndCountBackToZero(_quotes, "STQ11.");
         }
 
         [Fact]
