@@ -35,10 +35,10 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             /// </summary>
             public Order Order;
             public IOrderEvent Callback;
-            public BraveNex.structSTIOrder StructOrder;
+            public SterlingLib.structSTIOrder StructOrder;
             public Int32 RecordId;
 
-            public OrderCallback(Order order, IOrderEvent callback, BraveNex.structSTIOrder orderStruct)
+            public OrderCallback(Order order, IOrderEvent callback, SterlingLib.structSTIOrder orderStruct)
             {
                 Order = order;
                 Callback = callback;
@@ -258,7 +258,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         {
             const String METHOD_NAME = "TrySubmitOrder";
 
-            BraveNex.structSTIOrder structOrder = new BraveNex.structSTIOrder();
+            SterlingLib.structSTIOrder structOrder = new SterlingLib.structSTIOrder();
             structOrder.bstrAccount = order.Account;
             structOrder.bstrSymbol = order.Listing.Symbol;
             structOrder.bstrSide = order.IsBuy ? "B" : "S";
@@ -314,7 +314,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
                             callback.Order.OrderIdClient = newClOrdId;
                             _mapOrderEvents.TryAdd(newClOrdId, callback);
 
-                            BraveNex.structSTIOrder structOrder = callback.StructOrder;
+                            SterlingLib.structSTIOrder structOrder = callback.StructOrder;
                             structOrder.bstrClOrderId = newClOrdId;
                             structOrder.fLmtPrice = (Double)(newPrice != 0 ? newPrice : callback.Order.Price);
                             structOrder.nQuantity = (Int32)(newQuantity != 0 ? newQuantity : callback.Order.Quantity);
@@ -374,7 +374,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         /// Applies one broker status update to the tracked order, notifies its listener, and drops
         /// mappings once the order reaches a final or superseded state.
         /// </summary>
-        public override void PostProcessOrder(ref BraveNex.structSTIOrderUpdate order)
+        public override void PostProcessOrder(ref SterlingLib.structSTIOrderUpdate order)
         {
             const String METHOD_NAME = "PostProcessOrder OnOrderUpdate";
 
@@ -535,7 +535,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             }
         }
 
-        public override void PostProcessOrder(ref BraveNex.structSTIOrderReject order)
+        public override void PostProcessOrder(ref SterlingLib.structSTIOrderReject order)
         {
             const String METHOD_NAME = "PostProcessOrder OnOrderReject";
 

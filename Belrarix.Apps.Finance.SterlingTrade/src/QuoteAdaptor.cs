@@ -104,7 +104,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         /// subscriber callbacks or raw events are raised. Each field is copied only when its
         /// presence flag equals 1.
         /// </summary>
-        public override void PostProcessQuoteSnapshot(ref BraveNex.structSTIQuoteSnap stiQuoteSnap)
+        public override void PostProcessQuoteSnapshot(ref SterlingLib.structSTIQuoteSnap stiQuoteSnap)
         {
             StockSecurity security;
 
@@ -175,7 +175,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
         /// Applies one streaming quote: infers the market phase, notifies bid, ask, last and phase
         /// subscribers, updates stored prices, and may raise OnRawQuoteUpdate.
         /// </summary>
-        public override void PostProcessQuoteUpdate(ref BraveNex.structSTIQuoteUpdate stiQuoteUpdate)
+        public override void PostProcessQuoteUpdate(ref SterlingLib.structSTIQuoteUpdate stiQuoteUpdate)
         {
             if (stiQuoteUpdate.bstrHaltResumeStatus != null)
             {

@@ -1,7 +1,7 @@
 // Stand-in for the Sterling Trader terminal: the connection point of its API objects that send
 // events (STIQuote, STIEvents). There is no COM here, so the interop's event providers find it
 // and advise their sinks on it as a plain managed object.
-namespace BraveNex
+namespace SterlingLib
 {
     using System;
     using System.Collections.Concurrent;

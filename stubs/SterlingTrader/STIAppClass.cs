@@ -1,5 +1,5 @@
 // Stand-in for the Sterling Trader terminal's STIApp coclass: the terminal application itself.
-namespace BraveNex
+namespace SterlingLib
 {
     using System;
 

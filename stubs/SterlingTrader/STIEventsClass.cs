@@ -1,5 +1,5 @@
 // Stand-in for the Sterling Trader terminal's STIEvents coclass: the order events.
-namespace BraveNex
+namespace SterlingLib
 {
     using System;
 

@@ -1,6 +1,6 @@
 // Stand-in for the Sterling Trader terminal's STIOrder and STIOrderMaint coclasses: submitting,
 // replacing and cancelling orders.
-namespace BraveNex
+namespace SterlingLib
 {
     using System;
 

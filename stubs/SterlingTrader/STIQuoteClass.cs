@@ -1,6 +1,6 @@
 // Stand-in for the Sterling Trader terminal's STIQuote coclass: quote registration and the
 // quote events.
-namespace BraveNex
+namespace SterlingLib
 {
     using System;
 

@@ -1,7 +1,7 @@
 // Stand-in for the Sterling Trader terminal program: its market, its quote registrations, its
 // working orders and its event thread, behind the API objects STIQuote, STIEvents, STIOrder,
 // STIOrderMaint and STIApp.
-namespace BraveNex
+namespace SterlingLib
 {
     using System;
     using System.Collections.Concurrent;

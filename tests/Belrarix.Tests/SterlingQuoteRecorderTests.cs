@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Belrarix.Apps.Finance.SterlingQuoteRecorder;
 using Belrarix.Data.Finance.BelrarixData;
-using BraveNex;
+using SterlingLib;
 using Xunit;
 
 namespace Belrarix.Tests

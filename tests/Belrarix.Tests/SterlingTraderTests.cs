@@ -15,7 +15,7 @@ using Belrarix.Objects.Finance.Phases;
 using Belrarix.Objects.Finance.Prices;
 using Belrarix.Structure.Finance.Strategies;
 using Belrarix.Structure.Finance.Strategies.SmartStoploss;
-using BraveNex;
+using SterlingLib;
 using Xunit;
 
 namespace Belrarix.Tests

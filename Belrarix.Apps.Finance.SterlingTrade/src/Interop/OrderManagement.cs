@@ -1,5 +1,5 @@
 using System;
-using BraveNex;
+using SterlingLib;
 
 namespace Belrarix.Interop.SterlingTrader
 {

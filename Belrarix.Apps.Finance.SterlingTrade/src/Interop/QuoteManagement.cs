@@ -1,4 +1,4 @@
-using BraveNex;
+using SterlingLib;
 
 namespace Belrarix.Interop.SterlingTrader
 {

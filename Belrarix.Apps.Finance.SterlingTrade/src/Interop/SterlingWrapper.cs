@@ -1,5 +1,5 @@
 using System;
-using BraveNex;
+using SterlingLib;
 using NLog;
 
 namespace Belrarix.Interop.SterlingTrader

@@ -1,4 +1,4 @@
-namespace BraveNex
+namespace SterlingLib
 {
     using System;
     using System.Collections;

@@ -1,4 +1,4 @@
-namespace BraveNex
+namespace SterlingLib
 {
 #pragma warning disable 0465
     /// <summary>

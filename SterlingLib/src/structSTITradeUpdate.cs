@@ -1,4 +1,4 @@
-namespace BraveNex
+namespace SterlingLib
 {
     /// <summary>
     /// Sequential layout with Pack=8 must match the native structure byte for byte; reordering,

@@ -1,8 +1,8 @@
-namespace BraveNex {
+namespace SterlingLib {
     
     
     /// <summary>
-    ///The _ISTIPositionEvents_SinkHelper type implements a common language runtime sink for _ISTIPositionEvents_Event. Clients of BraveNex can use this type to register for events.
+    ///The _ISTIPositionEvents_SinkHelper type implements a common language runtime sink for _ISTIPositionEvents_Event. Clients of SterlingLib can use this type to register for events.
     ///</summary>
     [global::System.Runtime.InteropServices.TypeLibType(global::System.Runtime.InteropServices.TypeLibTypeFlags.FHidden)]
     [global::System.Runtime.InteropServices.ClassInterface(global::System.Runtime.InteropServices.ClassInterfaceType.None)]
@@ -112,7 +112,7 @@ namespace BraveNex {
         }
         
         /// <summary>
-        ///Adds a new event handler of type 'BraveNex._ISTIPositionEvents_OnSTIPositionUpdateEventHandler' to the invocation list.
+        ///Adds a new event handler of type 'SterlingLib._ISTIPositionEvents_OnSTIPositionUpdateEventHandler' to the invocation list.
         ///</summary>
         public void add_OnSTIPositionUpdate(_ISTIPositionEvents_OnSTIPositionUpdateEventHandler handler) {
             // Locking on the provider serializes every add and remove. The list, the cookies and
@@ -144,7 +144,7 @@ namespace BraveNex {
         }
         
         /// <summary>
-        ///Removes an existing event handler of type 'BraveNex._ISTIPositionEvents_OnSTIPositionUpdateEventHandler' from the invocation list.
+        ///Removes an existing event handler of type 'SterlingLib._ISTIPositionEvents_OnSTIPositionUpdateEventHandler' from the invocation list.
         ///</summary>
         public void remove_OnSTIPositionUpdate(_ISTIPositionEvents_OnSTIPositionUpdateEventHandler handler) {
             lock(this) {
@@ -196,7 +196,7 @@ namespace BraveNex {
         }
         
         /// <summary>
-        ///Adds a new event handler of type 'BraveNex._ISTIPositionEvents_OnSTIShutdownEventHandler' to the invocation list.
+        ///Adds a new event handler of type 'SterlingLib._ISTIPositionEvents_OnSTIShutdownEventHandler' to the invocation list.
         ///</summary>
         public void add_OnSTIShutdown(_ISTIPositionEvents_OnSTIShutdownEventHandler handler) {
             lock(this) {
@@ -222,7 +222,7 @@ namespace BraveNex {
         }
         
         /// <summary>
-        ///Removes an existing event handler of type 'BraveNex._ISTIPositionEvents_OnSTIShutdownEventHandler' from the invocation list.
+        ///Removes an existing event handler of type 'SterlingLib._ISTIPositionEvents_OnSTIShutdownEventHandler' from the invocation list.
         ///</summary>
         public void remove_OnSTIShutdown(_ISTIPositionEvents_OnSTIShutdownEventHandler handler) {
             lock(this) {
@@ -266,7 +266,7 @@ namespace BraveNex {
         }
         
         /// <summary>
-        ///Adds a new event handler of type 'BraveNex._ISTIPositionEvents_OnSTIPositionUpdateXMLEventHandler' to the invocation list.
+        ///Adds a new event handler of type 'SterlingLib._ISTIPositionEvents_OnSTIPositionUpdateXMLEventHandler' to the invocation list.
         ///</summary>
         public void add_OnSTIPositionUpdateXML(_ISTIPositionEvents_OnSTIPositionUpdateXMLEventHandler handler) {
             lock(this) {
@@ -292,7 +292,7 @@ namespace BraveNex {
         }
         
         /// <summary>
-        ///Removes an existing event handler of type 'BraveNex._ISTIPositionEvents_OnSTIPositionUpdateXMLEventHandler' from the invocation list.
+        ///Removes an existing event handler of type 'SterlingLib._ISTIPositionEvents_OnSTIPositionUpdateXMLEventHandler' from the invocation list.
         ///</summary>
         public void remove_OnSTIPositionUpdateXML(_ISTIPositionEvents_OnSTIPositionUpdateXMLEventHandler handler) {
             lock(this) {
@@ -350,11 +350,11 @@ namespace BraveNex {
         }
     }
 }
-namespace BraveNex {
+namespace SterlingLib {
     
     
     /// <summary>
-    ///BraveNex.ISTIAcctMaint
+    ///SterlingLib.ISTIAcctMaint
     ///</summary>
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     [global::System.Runtime.InteropServices.GuidAttribute("2265E0D0-4EB6-11DE-8A39-0800200C9A66")]
@@ -397,11 +397,11 @@ namespace BraveNex {
         int GetAccountList([System.Runtime.InteropServices.In()] [System.Runtime.InteropServices.Out()] ref System.Array arrayAccts);
     }
 }
-namespace BraveNex {
+namespace SterlingLib {
     
     
     /// <summary>
-    ///BraveNex.ISTIApp
+    ///SterlingLib.ISTIApp
     ///</summary>
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     [global::System.Runtime.InteropServices.GuidAttribute("4C21CF91-E578-460A-9AA5-F95A24D7B69A")]
@@ -453,11 +453,11 @@ namespace BraveNex {
         string GetServerTime();
     }
 }
-namespace BraveNex {
+namespace SterlingLib {
     
     
     /// <summary>
-    ///BraveNex.ISTIBook
+    ///SterlingLib.ISTIBook
     ///</summary>
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     [global::System.Runtime.InteropServices.GuidAttribute("74871167-237A-458A-8809-DC75AC53994C")]
@@ -515,11 +515,11 @@ namespace BraveNex {
         void Destroy();
     }
 }
-namespace BraveNex {
+namespace SterlingLib {
     
     
     /// <summary>
-    ///BraveNex.ISTIEvents
+    ///SterlingLib.ISTIEvents
     ///</summary>
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     [global::System.Runtime.InteropServices.GuidAttribute("18A8B57B-D223-4796-9948-E2426ED7C9E7")]
@@ -548,11 +548,11 @@ namespace BraveNex {
         void Destroy();
     }
 }
-namespace BraveNex {
+namespace SterlingLib {
     
     
     /// <summary>
-    ///BraveNex.ISTIOrder
+    ///SterlingLib.ISTIOrder
     ///</summary>
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     [global::System.Runtime.InteropServices.GuidAttribute("D83313CB-A1B7-4130-B161-824507ECBC83")]

@@ -1,4 +1,4 @@
-namespace BraveNex
+namespace SterlingLib
 {
     /// <summary>
     /// The _ISTIBookEvents_Event events over the add_ and remove_ methods of the other half, and the
