@@ -59,7 +59,7 @@ namespace Belrarix.Feeds.Finance.Bats.PitchClient.Messages
 
         private static IMessage Parse(ref String inbound, Int32 sharesLength)
         {
-            if (!Int32.TryParse(inbound.Substring(1, 8), out _instance.TimeStampMillis))
+            if (!Int32.TryParse(inbound.Substring(BatsMessageParser.S_TIMESTAMP_LOC, BatsMessageParser.S_TIMESTAMP_LEN), out _instance.TimeStampMillis))
             {
                 return Error.GetInstance("Sequenced data message failed to parse TimeStamp millis", ref inbound);
             }

@@ -74,7 +74,7 @@ namespace Belrarix.Feeds.Finance.Bats.PitchClient.Messages
         /// </summary>
         internal static IMessage ParseShort(ref String inbound)
         {
-            if(!Int32.TryParse(inbound.Substring(1, 8), out _instance.TimeStampMillis))
+            if(!Int32.TryParse(inbound.Substring(BatsMessageParser.S_TIMESTAMP_LOC, BatsMessageParser.S_TIMESTAMP_LEN), out _instance.TimeStampMillis))
             {
                 Error e = Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", ref inbound);
                 return e;
@@ -94,7 +94,7 @@ namespace Belrarix.Feeds.Finance.Bats.PitchClient.Messages
         /// </summary>
         internal static IMessage ParseLong(ref String inbound)
         {
-            if (!Int32.TryParse(inbound.Substring(1, 8), out _instance.TimeStampMillis))
+            if (!Int32.TryParse(inbound.Substring(BatsMessageParser.S_TIMESTAMP_LOC, BatsMessageParser.S_TIMESTAMP_LEN), out _instance.TimeStampMillis))
             {
                 Error e = Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", ref inbound);
                 return e;

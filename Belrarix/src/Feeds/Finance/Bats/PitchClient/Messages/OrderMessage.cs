@@ -66,7 +66,7 @@ namespace Belrarix.Feeds.Finance.Bats.PitchClient.Messages
             Int32 sharesLength = isLong ? S_l_SHARES_LEN : S_SHARES_LEN;
             Int32 stockLocation = S_SHARES_LOC + sharesLength;
             Int64 priceRaw;
-            if (!Int32.TryParse(inbound.Substring(1, 8), out TimeStampMillis))
+            if (!Int32.TryParse(inbound.Substring(BatsMessageParser.S_TIMESTAMP_LOC, BatsMessageParser.S_TIMESTAMP_LEN), out TimeStampMillis))
             {
                 return Error.GetInstance("Sequenced data message failed to parse TimeStamp millis", ref inbound);
             }
