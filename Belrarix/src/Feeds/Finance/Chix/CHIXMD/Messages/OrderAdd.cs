@@ -103,11 +103,11 @@ namespace Belrarix.Feeds.Finance.Chix.CHIXMD.Messages
                 Error e = Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", inbound);
                 return e;
             }
-            if (!UInt64.TryParse(inbound.Substring(20, 6), out m_Instance.Shares))
+            if (!UInt64.TryParse(inbound.Substring(S_A_SHARES_LOC, S_A_SHARES_LEN), out m_Instance.Shares))
             {
                 Error e = Error.GetInstance("OrderAdd failed to parse Shares as Int32", inbound); return e;
             }
-            if (!Int32.TryParse(inbound.Substring(10, 9), out m_Instance.OrderReference))
+            if (!Int32.TryParse(inbound.Substring(S_A_ORDERREF_LOC, S_A_ORDERREF_LEN), out m_Instance.OrderReference))
             {
                 Error e = Error.GetInstance("OrderAdd failed to parse OrderReference as Int32", inbound);
                 return e;
@@ -121,7 +121,7 @@ namespace Belrarix.Feeds.Finance.Chix.CHIXMD.Messages
             }
 
             // Any side character other than 'B' is treated as a sell.
-            m_Instance.IsBuy = (inbound[19] == 'B');
+            m_Instance.IsBuy = (inbound[S_A_BUYSELL_LOC] == 'B');
             // An empty separator array makes TrimEnd strip trailing white space, so padded symbols
             // become their bare name.
             m_Instance.Stock = inbound.Substring(S_A_STOCK_LOC, S_A_STOCK_LEN).TrimEnd(new Char[] { });
@@ -142,11 +142,11 @@ namespace Belrarix.Feeds.Finance.Chix.CHIXMD.Messages
                 Error e = Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", inbound);
                 return e;
             }
-            if (!UInt64.TryParse(inbound.Substring(20, 10), out m_Instance.Shares))
+            if (!UInt64.TryParse(inbound.Substring(S_a_SHARES_LOC, S_a_SHARES_LEN), out m_Instance.Shares))
             {
                 Error e = Error.GetInstance("OrderAdd failed to parse Shares as Int32", inbound); return e;
             }
-            if (!Int32.TryParse(inbound.Substring(10, 9), out m_Instance.OrderReference))
+            if (!Int32.TryParse(inbound.Substring(S_a_ORDERREF_LOC, S_a_ORDERREF_LEN), out m_Instance.OrderReference))
             {
                 Error e = Error.GetInstance("OrderAdd failed to parse OrderReference as Int32", inbound);
                 return e;
@@ -157,7 +157,7 @@ namespace Belrarix.Feeds.Finance.Chix.CHIXMD.Messages
                 return e;
             }
 
-            m_Instance.IsBuy = (inbound[19] == 'B');
+            m_Instance.IsBuy = (inbound[S_a_BUYSELL_LOC] == 'B');
             m_Instance.Stock = inbound.Substring(S_a_STOCK_LOC, S_a_STOCK_LEN).TrimEnd(new Char[] { });
             m_Instance.Price = (Double)m_Instance.PriceRaw / S_a_PRICE_DECIMAL_DIVISOR;
 
