@@ -76,8 +76,7 @@ namespace Belrarix.Feeds.Finance.Bats.PitchClient.Messages
         {
             if(!Int32.TryParse(inbound.Substring(BatsMessageParser.S_TIMESTAMP_LOC, BatsMessageParser.S_TIMESTAMP_LEN), out _instance.TimeStampMillis))
             {
-                Error e = Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", ref inbound);
-                return e;
+                return Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", ref inbound);
             }
             if (!UInt64.TryParse(inbound.Substring(S_E_SHARES_LOC, S_E_SHARES_LEN), out _instance.ExecutedShares))
             {
@@ -96,8 +95,7 @@ namespace Belrarix.Feeds.Finance.Bats.PitchClient.Messages
         {
             if (!Int32.TryParse(inbound.Substring(BatsMessageParser.S_TIMESTAMP_LOC, BatsMessageParser.S_TIMESTAMP_LEN), out _instance.TimeStampMillis))
             {
-                Error e = Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", ref inbound);
-                return e;
+                return Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", ref inbound);
             }
             if (!UInt64.TryParse(inbound.Substring(S_e_SHARES_LOC, S_e_SHARES_LEN), out _instance.ExecutedShares))
             {

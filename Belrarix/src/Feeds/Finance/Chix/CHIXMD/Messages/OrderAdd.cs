@@ -100,24 +100,21 @@ namespace Belrarix.Feeds.Finance.Chix.CHIXMD.Messages
         {
             if (!Int32.TryParse(inbound.Substring(1, 8), out m_Instance.TimeStampMillis))
             {
-                Error e = Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", inbound);
-                return e;
+                return Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", inbound);
             }
             if (!UInt64.TryParse(inbound.Substring(S_A_SHARES_LOC, S_A_SHARES_LEN), out m_Instance.Shares))
             {
-                Error e = Error.GetInstance("OrderAdd failed to parse Shares as Int32", inbound); return e;
+                return Error.GetInstance("OrderAdd failed to parse Shares as Int32", inbound);
             }
             if (!Int32.TryParse(inbound.Substring(S_A_ORDERREF_LOC, S_A_ORDERREF_LEN), out m_Instance.OrderReference))
             {
-                Error e = Error.GetInstance("OrderAdd failed to parse OrderReference as Int32", inbound);
-                return e;
+                return Error.GetInstance("OrderAdd failed to parse OrderReference as Int32", inbound);
             }
             // The price is an implied-decimal integer with 4 places: a raw value of 1234500
             // divided by 10000 gives 123.45.
             if (!Int64.TryParse(inbound.Substring(S_A_PRICE_LOC, S_A_PRICE_LEN), out m_Instance.PriceRaw))
             {
-                Error e = Error.GetInstance("OrderAdd failed to parse Price as Int64", inbound);
-                return e;
+                return Error.GetInstance("OrderAdd failed to parse Price as Int64", inbound);
             }
 
             // Any side character other than 'B' is treated as a sell.
@@ -139,22 +136,19 @@ namespace Belrarix.Feeds.Finance.Chix.CHIXMD.Messages
         {
             if (!Int32.TryParse(inbound.Substring(1, 8), out m_Instance.TimeStampMillis))
             {
-                Error e = Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", inbound);
-                return e;
+                return Error.GetInstance("Sequenced data message failed to parse TimeStamp millis as Double", inbound);
             }
             if (!UInt64.TryParse(inbound.Substring(S_a_SHARES_LOC, S_a_SHARES_LEN), out m_Instance.Shares))
             {
-                Error e = Error.GetInstance("OrderAdd failed to parse Shares as Int32", inbound); return e;
+                return Error.GetInstance("OrderAdd failed to parse Shares as Int32", inbound);
             }
             if (!Int32.TryParse(inbound.Substring(S_a_ORDERREF_LOC, S_a_ORDERREF_LEN), out m_Instance.OrderReference))
             {
-                Error e = Error.GetInstance("OrderAdd failed to parse OrderReference as Int32", inbound);
-                return e;
+                return Error.GetInstance("OrderAdd failed to parse OrderReference as Int32", inbound);
             }
             if (!Int64.TryParse(inbound.Substring(S_a_PRICE_LOC, S_a_PRICE_LEN), out m_Instance.PriceRaw))
             {
-                Error e = Error.GetInstance("OrderAdd failed to parse Price as Int64", inbound);
-                return e;
+                return Error.GetInstance("OrderAdd failed to parse Price as Int64", inbound);
             }
 
             m_Instance.IsBuy = (inbound[S_a_BUYSELL_LOC] == 'B');
