@@ -322,14 +322,14 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
             }
             else if (message is OrderExecution)
             {
-                var orderExection = (OrderExecution)message;
+                var orderExecution = (OrderExecution)message;
                 StockWatch stockWatch;
-                if (_mapDepthOrderRef.TryGetValue(orderExection.OrderReference, out stockWatch))
+                if (_mapDepthOrderRef.TryGetValue(orderExecution.OrderReference, out stockWatch))
                 {
                     PriceVolume best;
                     PriceVolume last;
                     bool orderEnded;
-                    if (stockWatch.Depth.OrderExecution(orderExection.OrderReference, orderExection.ExecutedShares, orderExection.TimeStamp, out last, out best, out orderEnded))
+                    if (stockWatch.Depth.OrderExecution(orderExecution.OrderReference, orderExecution.ExecutedShares, orderExecution.TimeStamp, out last, out best, out orderEnded))
                     {
                         if (best.Type == PriceVolume.PriceType.Bid)
                         {
@@ -363,7 +363,7 @@ namespace Belrarix.Feeds.Finance.Bats.Adaptors
                     // partial fills and partial cancels keep routing to this book.
                     if (orderEnded)
                     {
-                        _mapDepthOrderRef.TryRemove(orderExection.OrderReference, out stockWatch);
+                        _mapDepthOrderRef.TryRemove(orderExecution.OrderReference, out stockWatch);
                     }
                 }
             }
