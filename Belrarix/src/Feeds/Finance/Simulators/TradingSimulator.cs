@@ -204,9 +204,9 @@ namespace Belrarix.Feeds.Finance.Simulators
         /// <summary>
         /// The item must be an OrderCallback. Any other object is ignored and no callback fires.
         /// </summary>
-        private void AddOrder(Object paramater)
+        private void AddOrder(Object state)
         {
-            OrderCallback oc = paramater as OrderCallback;
+            OrderCallback oc = state as OrderCallback;
             if (oc != null)
             {
                 // Update times copy the creation time, so simulated events carry no processing
@@ -220,9 +220,9 @@ namespace Belrarix.Feeds.Finance.Simulators
             }
         }
 
-        private void ReplaceOrder(Object paramater)
+        private void ReplaceOrder(Object state)
         {
-            OrderCallback oc = paramater as OrderCallback;
+            OrderCallback oc = state as OrderCallback;
             if (oc != null)
             {
                 oc.Order.TimeUpdated = oc.Order.TimeCreated;
@@ -231,9 +231,9 @@ namespace Belrarix.Feeds.Finance.Simulators
             }
         }
 
-        private void CancelOrder(Object paramater)
+        private void CancelOrder(Object state)
         {
-            OrderCallback oc = paramater as OrderCallback;
+            OrderCallback oc = state as OrderCallback;
             if (oc != null)
             {
                 oc.Order.TimeUpdated = oc.Order.TimeCreated;
