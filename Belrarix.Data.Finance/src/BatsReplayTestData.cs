@@ -68,8 +68,8 @@ namespace Belrarix.Data.Finance
             if (_stocks.TryGetValue("BARCl", out security))
             {
                 // BARCl, VODl, CPWl and HSBAl all pass 1 as the first argument, while LLOYl passes
-                // 0. If AddOrUpdate keys on that argument, the later calls may replace one
-                // another's entries.
+                // 0. AddOrUpdate keys its entries on the stock's symbol, not on that argument, so
+                // each stock still gets its own entry.
                 spikeArb.AddOrUpdate(1, security, true, true, true, false, 10000, 1, 0.1M, false, 10000, 2, 0.2M, false, 10000, 3, 0.4M, false, 10000, 4, 0.5M);
             }
 
