@@ -38,7 +38,7 @@ namespace SterlingLib
             // exception. Init then stops before either field is assigned, and the next add tries
             // again.
             this.m_ConnectionPointContainer.FindConnectionPoint(ref guid, out source);
-            this.m_ConnectionPoint = (IConnectionPoint) source;
+            this.m_ConnectionPoint = source;
             this.m_aEventSinkHelpers = new ArrayList();
         }
 

@@ -48,7 +48,7 @@ namespace SterlingLib
             // A failing HRESULT surfaces as an exception here, leaving both fields unset so the
             // next add_ call tries again.
             m_ConnectionPointContainer.FindConnectionPoint(ref g, out tmp);
-            m_ConnectionPoint = (IConnectionPoint)tmp;
+            m_ConnectionPoint = tmp;
             // One list per connection point, shared by every add_ method whatever the event. Its
             // Count is the number of live Advise calls on this connection point.
             m_aEventSinkHelpers = new ArrayList();
