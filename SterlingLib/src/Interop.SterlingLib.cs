@@ -97,15 +97,15 @@ namespace SterlingLib {
         /// the last handler is removed and the connection point has been released.
         /// </summary>
         private void Init() {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint tmp = null;
-            System.Guid g;
+            System.Runtime.InteropServices.ComTypes.IConnectionPoint connectionPoint = null;
+            System.Guid riid;
             unchecked {
-                g = new System.Guid(1390022692, ((short)(13417)), ((short)(16992)), ((byte)(154)), ((byte)(113)), ((byte)(229)), ((byte)(237)), ((byte)(81)), ((byte)(67)), ((byte)(131)), ((byte)(183)));
+                riid = new System.Guid(1390022692, ((short)(13417)), ((short)(16992)), ((byte)(154)), ((byte)(113)), ((byte)(229)), ((byte)(237)), ((byte)(81)), ((byte)(67)), ((byte)(131)), ((byte)(183)));
             }
-            // Asks the source object for the connection point whose interface ID is g. Every sink
+            // Asks the source object for the connection point whose interface ID is riid. Every sink
             // in this provider advises on that one point.
-            this.m_ConnectionPointContainer.FindConnectionPoint(ref g, out tmp);
-            this.m_ConnectionPoint = tmp;
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out connectionPoint);
+            this.m_ConnectionPoint = connectionPoint;
             // A fresh list starts with the connection point. Sinks from before a full teardown
             // were already unadvised, so none carry over.
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();

@@ -18,9 +18,9 @@ namespace SterlingLib
 
         private void Init()
         {
-            IConnectionPoint tmp = null;
+            IConnectionPoint connectionPoint = null;
             // Interface ID passed to FindConnectionPoint to get this provider's connection point.
-            Guid g = new Guid
+            Guid riid = new Guid
             (new byte[] {
                   (byte)137
                 , (byte)67
@@ -39,8 +39,8 @@ namespace SterlingLib
                 , (byte)116
                 , (byte)132
             });
-            m_ConnectionPointContainer.FindConnectionPoint(ref g, out tmp);
-            m_ConnectionPoint = tmp;
+            m_ConnectionPointContainer.FindConnectionPoint(ref riid, out connectionPoint);
+            m_ConnectionPoint = connectionPoint;
             m_aEventSinkHelpers = new ArrayList();
         }
 

@@ -23,10 +23,10 @@ namespace SterlingLib
         /// </summary>
         private void Init()
         {
-            IConnectionPoint tmp = null;
+            IConnectionPoint connectionPoint = null;
             // Interface ID passed to FindConnectionPoint; the container answers with the
             // connection point for that outgoing interface.
-            Guid g = new Guid
+            Guid riid = new Guid
             (new byte[] {
                   (byte)31
                 , (byte)1
@@ -47,8 +47,8 @@ namespace SterlingLib
             });
             // A failing HRESULT surfaces as an exception here, leaving both fields unset so the
             // next add_ call tries again.
-            m_ConnectionPointContainer.FindConnectionPoint(ref g, out tmp);
-            m_ConnectionPoint = tmp;
+            m_ConnectionPointContainer.FindConnectionPoint(ref riid, out connectionPoint);
+            m_ConnectionPoint = connectionPoint;
             // One list per connection point, shared by every add_ method whatever the event. Its
             // Count is the number of live Advise calls on this connection point.
             m_aEventSinkHelpers = new ArrayList();
