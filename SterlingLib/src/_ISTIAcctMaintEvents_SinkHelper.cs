@@ -22,11 +22,11 @@ namespace SterlingLib
         /// </summary>
         public int m_dwCookie;
 
-        public void OnSTIAcctUpdate(ref structSTIAcctUpdate item)
+        public void OnSTIAcctUpdate(ref structSTIAcctUpdate acctUpdate)
         {
             if (this.m_OnSTIAcctUpdateDelegate != null)
             {
-                this.m_OnSTIAcctUpdateDelegate(ref item);
+                this.m_OnSTIAcctUpdateDelegate(ref acctUpdate);
             }
         }
 
@@ -38,11 +38,11 @@ namespace SterlingLib
             }
         }
 
-        public void OnSTIAcctUpdateXML(ref string item)
+        public void OnSTIAcctUpdateXML(ref string xml)
         {
             if (this.m_OnSTIAcctUpdateXMLDelegate != null)
             {
-                this.m_OnSTIAcctUpdateXMLDelegate(ref item);
+                this.m_OnSTIAcctUpdateXMLDelegate(ref xml);
             }
         }
 

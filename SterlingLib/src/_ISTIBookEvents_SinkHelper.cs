@@ -18,11 +18,11 @@ namespace SterlingLib
         /// </summary>
         public int m_dwCookie;
 
-        public void OnSTIBookUpdate (ref  structSTIBookUpdate item)
+        public void OnSTIBookUpdate (ref  structSTIBookUpdate bookUpdate)
         {
             if (m_OnSTIBookUpdateDelegate != null)
             {
-                this.m_OnSTIBookUpdateDelegate(ref item);
+                this.m_OnSTIBookUpdateDelegate(ref bookUpdate);
             }
         }
 
@@ -34,11 +34,11 @@ namespace SterlingLib
             }
         }
 
-        public void OnSTIBookUpdateXML (ref string XML)
+        public void OnSTIBookUpdateXML (ref string xml)
         {
             if (m_OnSTIBookUpdateXMLDelegate != null)
             {
-                this.m_OnSTIBookUpdateXMLDelegate(ref XML);
+                this.m_OnSTIBookUpdateXMLDelegate(ref xml);
             }
         }
 
