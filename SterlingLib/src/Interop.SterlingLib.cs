@@ -343,8 +343,8 @@ namespace SterlingLib {
         }
         
         public void Dispose() {
-            // Finalize runs the teardown first, and SuppressFinalize then keeps the collector from
-            // running it a second time for this instance.
+            // Finalize runs the teardown. It is a private method, not a destructor, so the collector
+            // never runs it, and SuppressFinalize has nothing to suppress.
             this.Finalize();
             System.GC.SuppressFinalize(this);
         }
