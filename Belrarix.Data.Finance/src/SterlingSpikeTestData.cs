@@ -55,7 +55,7 @@ namespace Belrarix.Data.Finance
             }); 
 
             // add a strategy setting
-            spikeArb.AddOrUpdate(0, stock, true, html: true, json: true, preMarket: false, mainBandValue: 10000, mainBandPercent: 1m, mainBandWindow: .1m, upperEnabled: false, upperBandValue: 10000, upperBandPercent: 2m, upperBandWindow: .2m, lowerEnabled:false, lowerBandValue: 10000, lowerBandPercent: 3m, lowerBandWindow: .4m, lowerPlusEnabled: false, lowerPlusBandValue: 10000, lowerPlusBandPercent:4m, lowerPlusBandWindow: .5m);
+            spikeArb.AddOrUpdate(0, stock, true, isEnabledChix: true, isEnabledBats: true, mainEnabled: false, mainBandValue: 10000, mainBandPercent: 1m, mainBandWindow: .1m, upperEnabled: false, upperBandValue: 10000, upperBandPercent: 2m, upperBandWindow: .2m, lowerEnabled:false, lowerBandValue: 10000, lowerBandPercent: 3m, lowerBandWindow: .4m, lowerPlusEnabled: false, lowerPlusBandValue: 10000, lowerPlusBandPercent:4m, lowerPlusBandWindow: .5m);
 
             // create some listings "by hand"
             foreach (StockSecurity inStock in Stocks.Values)

@@ -38,7 +38,7 @@ namespace Belrarix.Tests
 
         private static SpikeArbStock Add(SpikeArbManagement manager, StockSecurity security, bool chix, bool bats, bool main)
         {
-            return manager.AddOrUpdate(7, security, true, html: chix, json: bats, preMarket: main, mainBandValue: 10000, mainBandPercent: 1m,
+            return manager.AddOrUpdate(7, security, true, isEnabledChix: chix, isEnabledBats: bats, mainEnabled: main, mainBandValue: 10000, mainBandPercent: 1m,
                 mainBandWindow: .1m, upperEnabled: false, upperBandValue: 10000, upperBandPercent: 2m, upperBandWindow: .2m, lowerEnabled: false,
                 lowerBandValue: 10000, lowerBandPercent: 3m, lowerBandWindow: .4m, lowerPlusEnabled: false, lowerPlusBandValue: 10000,
                 lowerPlusBandPercent: 4m, lowerPlusBandWindow: .5m);

@@ -59,16 +59,15 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb
         /// <summary>
         /// Builds and subscribes the stock on its first call, then applies the settings: the venue
         /// switches and the four collars (enabled, value, percent, window), in the order of the
-        /// settings table. html and json carry the Chi-X and BATS switches and preMarket the main
-        /// band's. The id stays as first given.
+        /// settings table. The id stays as first given.
         /// </summary>
-        public SpikeArbStock AddOrUpdate(int id, StockSecurity stock, bool isEnabledPrimary, bool html, bool json,
-            bool preMarket, decimal mainBandValue, decimal mainBandPercent, decimal mainBandWindow,
+        public SpikeArbStock AddOrUpdate(int id, StockSecurity stock, bool isEnabledPrimary, bool isEnabledChix, bool isEnabledBats,
+            bool mainEnabled, decimal mainBandValue, decimal mainBandPercent, decimal mainBandWindow,
             bool upperEnabled, decimal upperBandValue, decimal upperBandPercent, decimal upperBandWindow,
             bool lowerEnabled, decimal lowerBandValue, decimal lowerBandPercent, decimal lowerBandWindow,
             bool lowerPlusEnabled, decimal lowerPlusBandValue, decimal lowerPlusBandPercent, decimal lowerPlusBandWindow)
         {
-            Log.Info("AddOrUpdate SpikeArbStock {0} Id({1}) venues {2}/{3}/{4}", stock, id, isEnabledPrimary, html, json);
+            Log.Info("AddOrUpdate SpikeArbStock {0} Id({1}) venues {2}/{3}/{4}", stock, id, isEnabledPrimary, isEnabledChix, isEnabledBats);
             SpikeArbStock strategy = _strategies.GetOrAdd(stock.Symbol, symbol =>
             {
                 var created = new SpikeArbStock(this, id, stock);
@@ -80,9 +79,9 @@ namespace Belrarix.Structure.Finance.Strategies.SpikeArb
             });
 
             strategy.ListingPrimary.IsEnabled = isEnabledPrimary;
-            strategy.ListingChix.IsEnabled = html;
-            strategy.ListingBats.IsEnabled = json;
-            strategy.SetCollar(strategy.Collar1, preMarket, mainBandValue, mainBandPercent, mainBandWindow);
+            strategy.ListingChix.IsEnabled = isEnabledChix;
+            strategy.ListingBats.IsEnabled = isEnabledBats;
+            strategy.SetCollar(strategy.Collar1, mainEnabled, mainBandValue, mainBandPercent, mainBandWindow);
             strategy.SetCollar(strategy.Collar2, upperEnabled, upperBandValue, upperBandPercent, upperBandWindow);
             strategy.SetCollar(strategy.Collar3, lowerEnabled, lowerBandValue, lowerBandPercent, lowerBandWindow);
             strategy.SetCollar(strategy.Collar4, lowerPlusEnabled, lowerPlusBandValue, lowerPlusBandPercent, lowerPlusBandWindow);
