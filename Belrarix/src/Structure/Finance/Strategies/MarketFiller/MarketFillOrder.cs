@@ -44,7 +44,7 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
         private bool _isStarted;
         private uint _quantityRemaining;
         private double _averagePrice;
-        private int _retiresCount;
+        private int _retriesCount;
 
         private List<StockListing> _listings;
         private int _listingIndex;
@@ -123,7 +123,7 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
             {
                 // Loop exits on the first accepted submission; further rounds are driven by
                 // OrderUpdate calling back in, until the order fails.
-                while (_quantityRemaining != 0 && _retiresCount < MAX_RETRIES)
+                while (_quantityRemaining != 0 && _retriesCount < MAX_RETRIES)
                 {
                     // After the last listing the index wraps and the multiplier rises, e.g. with
                     // two listings the third attempt is priced one tick away from start, the fifth
@@ -193,8 +193,8 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
                         break;
                     }
 
-                    _retiresCount++;
-                    if (_retiresCount >= MAX_RETRIES)
+                    _retriesCount++;
+                    if (_retriesCount >= MAX_RETRIES)
                     {
                         if (Log.IsErrorEnabled)
                             Log.Error("{0}|GoFill TrySubmitOrder rejected, failing market fill order due to to mainy retries Order({1}) Message({2})", _orderId, _order.ToString(), message);
@@ -277,12 +277,12 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
                     case Order.Status.Rejected:
                         if (_quantityRemaining != 0)
                         {
-                            _retiresCount++;
+                            _retriesCount++;
                             // Only a TooLateToCancel reject leaves the order live to fill on, so
                             // any other takes what the order filled now.
                             if (order.QuantityFilled != 0 && !order.Text.Contains("TooLateToCancel"))
                                 RegisterFill(order.QuantityFilled, (double)order.PriceAverage);
-                            if (_retiresCount >= MAX_RETRIES && _quantityRemaining != 0)
+                            if (_retriesCount >= MAX_RETRIES && _quantityRemaining != 0)
                             {
                                 Log.Error("{0}|OrderUpdate Order rejected, failing due to too many retries Order({1}) Text({2})", _orderId, order.ToString(), order.Text);
                                 _callback.OnMarketFillerFailed(this);
@@ -326,8 +326,8 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
                             }
                             else
                             {
-                                _retiresCount++;
-                                if (_retiresCount >= MAX_RETRIES)
+                                _retriesCount++;
+                                if (_retriesCount >= MAX_RETRIES)
                                 {
                                     Log.Error("{0}|OrderUpdate Failed to cancel order in state {1}, failing due to too many retries Order({2}) Text({3})", _orderId, state.ToString(), _order.ToString(), order.Text);
                                     _callback.OnMarketFillerFailed(this);
