@@ -169,22 +169,22 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
                     }
 
                     StockListing listingAttempt = _listings[_listingIndex++];
-                    decimal tick;
+                    decimal price;
                     if (_isBuy)
                     {
                         // Tick size is looked up at the start price, not at the moved price, then
                         // the result is rounded to the listing's grid.
-                        tick = _priceStart + (listingAttempt.TickSize.GetTickSize(_priceStart) * _indexRestartCount);
+                        price = _priceStart + (listingAttempt.TickSize.GetTickSize(_priceStart) * _indexRestartCount);
                     }
                     else
                     {
-                        tick = _priceStart - (listingAttempt.TickSize.GetTickSize(_priceStart) * _indexRestartCount);
+                        price = _priceStart - (listingAttempt.TickSize.GetTickSize(_priceStart) * _indexRestartCount);
                     }
-                    tick = listingAttempt.TickSize.Round(tick);
+                    price = listingAttempt.TickSize.Round(price);
 
                     if (Log.IsTraceEnabled)
-                        Log.Trace("{0}|GoFill Attempting to fill order of {1}{2}@{3}", _orderId, _isBuy ? "" : "-", _quantityRemaining, tick);
-                    _order = new Order(_account, listingAttempt, _isBuy, tick, _quantityRemaining, Order.OrderType.Limit, _orderTimeInForce);
+                        Log.Trace("{0}|GoFill Attempting to fill order of {1}{2}@{3}", _orderId, _isBuy ? "" : "-", _quantityRemaining, price);
+                    _order = new Order(_account, listingAttempt, _isBuy, price, _quantityRemaining, Order.OrderType.Limit, _orderTimeInForce);
                     string message;
                     if (_tradingFeed.TrySubmitOrder(_order, this, out message))
                     {
