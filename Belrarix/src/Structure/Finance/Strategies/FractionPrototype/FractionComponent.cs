@@ -194,19 +194,19 @@ namespace Belrarix.Structure.Finance.Strategies.FractionPrototype
         /// </summary>
         void IMarketUpdateLast.OnPriceLast(IStock stock, Objects.Finance.Prices.PriceVolume last)
         {
-            double oldMid;
+            double mid;
             if (stock == Security)
             {
                 // Mid is halfway between bid and ask, for example bid 99 and ask 101 give 100.
-                oldMid = (Security.Prices.Ask.Price - Security.Prices.Bid.Price) / 2 + Security.Prices.Bid.Price; 
+                mid = (Security.Prices.Ask.Price - Security.Prices.Bid.Price) / 2 + Security.Prices.Bid.Price; 
                 // Exact double comparison is enough here because the only aim is to skip repeat
                 // notifications when the mid has not moved.
-                if (oldMid != _midA)
+                if (mid != _midA)
                 {
-                    MidA = oldMid;
+                    MidA = mid;
                     // The move is measured relative to the close, for example close 200 and mid
                     // 190 give 0.05. A close of 0 yields infinity or NaN.
-                    MoveA = (Security.Prices.OHLC.Close - oldMid) / Security.Prices.OHLC.Close;
+                    MoveA = (Security.Prices.OHLC.Close - mid) / Security.Prices.OHLC.Close;
                     // The other leg's stored move is used, so until that leg has ticked, its move
                     // counts as 0.
                     Difference = _moveA - _moveB;
@@ -215,11 +215,11 @@ namespace Belrarix.Structure.Finance.Strategies.FractionPrototype
             }
             else if (stock == SecurityPair)
             {
-                oldMid = (SecurityPair.Prices.Ask.Price - SecurityPair.Prices.Bid.Price) / 2 + SecurityPair.Prices.Bid.Price;
-                if (oldMid != _midB)
+                mid = (SecurityPair.Prices.Ask.Price - SecurityPair.Prices.Bid.Price) / 2 + SecurityPair.Prices.Bid.Price;
+                if (mid != _midB)
                 {
-                    MidB = oldMid;
-                    MoveB = (SecurityPair.Prices.OHLC.Close - oldMid) / SecurityPair.Prices.OHLC.Close;
+                    MidB = mid;
+                    MoveB = (SecurityPair.Prices.OHLC.Close - mid) / SecurityPair.Prices.OHLC.Close;
                     Difference = _moveA - _moveB;
                 }
                 NotifyPropertyChanged("CloseB");
