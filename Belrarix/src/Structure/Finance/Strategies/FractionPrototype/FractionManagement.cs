@@ -56,10 +56,9 @@ namespace Belrarix.Structure.Finance.Strategies.FractionPrototype
             // Only a new id builds a component; an existing id keeps its component unchanged and
             // the symbols passed in are ignored. Both stocks are added to Data before the
             // component is built.
-            var strategy = Strategies.AddOrUpdate(id, key =>
+            return Strategies.AddOrUpdate(id, key =>
             {
-                FractionComponent opp = new FractionComponent(id, this, _marketFeed, Data.AddStock(symbolA), Data.AddStock(symbolB));
-                return opp;
+                return new FractionComponent(id, this, _marketFeed, Data.AddStock(symbolA), Data.AddStock(symbolB));
             }, (key, innerStrategy) =>
             {
                 if (id == innerStrategy.DatabaseId)
@@ -68,7 +67,6 @@ namespace Belrarix.Structure.Finance.Strategies.FractionPrototype
                 }
                 return innerStrategy;
             });
-            return strategy;
         }
 
         /// <summary>
