@@ -44,7 +44,7 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
         private bool _isStarted;
         private uint _quantityRemaining;
         private double _averagePrice;
-        private int _retiresCount;
+        private int _retriesCount;
 
         private List<StockListing> _listings;
         private int _listingIndex;
@@ -123,7 +123,7 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
             {
                 // Loop exits on the first accepted submission; further rounds are driven by
                 // OrderUpdate calling back in, until the order fails.
-                while (_quantityRemaining != 0 && _retiresCount < MAX_RETRIES)
+                while (_quantityRemaining != 0 && _retriesCount < MAX_RETRIES)
                 {
                     // After the last listing the index wraps and the multiplier rises, e.g. with
                     // two listings the third attempt is priced one tick away from start, the fifth
@@ -169,22 +169,22 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
                     }
 
                     StockListing listingAttempt = _listings[_listingIndex++];
-                    decimal tick;
+                    decimal price;
                     if (_isBuy)
                     {
                         // Tick size is looked up at the start price, not at the moved price, then
                         // the result is rounded to the listing's grid.
-                        tick = _priceStart + (listingAttempt.TickSize.GetTickSize(_priceStart) * _indexRestartCount);
+                        price = _priceStart + (listingAttempt.TickSize.GetTickSize(_priceStart) * _indexRestartCount);
                     }
                     else
                     {
-                        tick = _priceStart - (listingAttempt.TickSize.GetTickSize(_priceStart) * _indexRestartCount);
+                        price = _priceStart - (listingAttempt.TickSize.GetTickSize(_priceStart) * _indexRestartCount);
                     }
-                    tick = listingAttempt.TickSize.Round(tick);
+                    price = listingAttempt.TickSize.Round(price);
 
                     if (Log.IsTraceEnabled)
-                        Log.Trace("{0}|GoFill Attempting to fill order of {1}{2}@{3}", _orderId, _isBuy ? "" : "-", _quantityRemaining, tick);
-                    _order = new Order(_account, listingAttempt, _isBuy, tick, _quantityRemaining, Order.OrderType.Limit, _orderTimeInForce);
+                        Log.Trace("{0}|GoFill Attempting to fill order of {1}{2}@{3}", _orderId, _isBuy ? "" : "-", _quantityRemaining, price);
+                    _order = new Order(_account, listingAttempt, _isBuy, price, _quantityRemaining, Order.OrderType.Limit, _orderTimeInForce);
                     string message;
                     if (_tradingFeed.TrySubmitOrder(_order, this, out message))
                     {
@@ -193,8 +193,8 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
                         break;
                     }
 
-                    _retiresCount++;
-                    if (_retiresCount >= MAX_RETRIES)
+                    _retriesCount++;
+                    if (_retriesCount >= MAX_RETRIES)
                     {
                         if (Log.IsErrorEnabled)
                             Log.Error("{0}|GoFill TrySubmitOrder rejected, failing market fill order due to to mainy retries Order({1}) Message({2})", _orderId, _order.ToString(), message);
@@ -277,12 +277,12 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
                     case Order.Status.Rejected:
                         if (_quantityRemaining != 0)
                         {
-                            _retiresCount++;
+                            _retriesCount++;
                             // Only a TooLateToCancel reject leaves the order live to fill on, so
                             // any other takes what the order filled now.
                             if (order.QuantityFilled != 0 && !order.Text.Contains("TooLateToCancel"))
                                 RegisterFill(order.QuantityFilled, (double)order.PriceAverage);
-                            if (_retiresCount >= MAX_RETRIES && _quantityRemaining != 0)
+                            if (_retriesCount >= MAX_RETRIES && _quantityRemaining != 0)
                             {
                                 Log.Error("{0}|OrderUpdate Order rejected, failing due to too many retries Order({1}) Text({2})", _orderId, order.ToString(), order.Text);
                                 _callback.OnMarketFillerFailed(this);
@@ -326,8 +326,8 @@ namespace Belrarix.Structure.Finance.Strategies.MarketFiller
                             }
                             else
                             {
-                                _retiresCount++;
-                                if (_retiresCount >= MAX_RETRIES)
+                                _retriesCount++;
+                                if (_retriesCount >= MAX_RETRIES)
                                 {
                                     Log.Error("{0}|OrderUpdate Failed to cancel order in state {1}, failing due to too many retries Order({2}) Text({3})", _orderId, state.ToString(), _order.ToString(), order.Text);
                                     _callback.OnMarketFillerFailed(this);
