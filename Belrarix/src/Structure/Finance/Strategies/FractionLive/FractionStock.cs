@@ -45,7 +45,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
         private Guid _databaseId;
         private FractionManagement _manager;
         private ITradingFeedAdaptor _tradingFeed;
-        private StockSecurity bt;
+        private StockSecurity _security;
         private StockListing _listing;
         private Phases _phase;
         private OHLCMinuteBars _bars;
@@ -90,7 +90,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             _tradingFeed = tradingFeed;
             DatabaseId = databaseId;
             Account = account;
-            this.bt = security;
+            this._security = security;
             this._unitValue = unitValue;
             this._rsiTop = rsiTop;
             this._rsiBottom = rsiBottom;
@@ -165,11 +165,11 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                     // the ticks take.
                     if (value && _phase == Phases.FillFailure)
                     {
-                        Log.Info("{0}|{1}|IsEnabled User has re-enabled after a fill failure", bt, _settings);
+                        Log.Info("{0}|{1}|IsEnabled User has re-enabled after a fill failure", _security, _settings);
                         Phase = Phases.BuildingData;
                     }
                 }
-                Log.Info("{0}|{1}|IsEnabled {2} ", bt, _settings, value ? "enabled" : "disabled");
+                Log.Info("{0}|{1}|IsEnabled {2} ", _security, _settings, value ? "enabled" : "disabled");
                 NotifyPropertyChanged("IsEnabled");
             }
         }
@@ -182,7 +182,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             set
 			{
                 if (Log.IsInfoEnabled)
-				    Log.Info("{0}|{1}|Account changing from {2} to {3}", new object[]{bt, _settings, _account, value});
+				    Log.Info("{0}|{1}|Account changing from {2} to {3}", new object[]{_security, _settings, _account, value});
                 lock (_lock)
                 {
                     _account = value;
@@ -339,7 +339,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             get { return _rsi; }
             private set
             {
-                if (Log.IsTraceEnabled) Log.Trace("{0}|{1}| {2}:RSI:Last |{3}|" + _last, _strategyIdString, _settings, bt, value);
+                if (Log.IsTraceEnabled) Log.Trace("{0}|{1}| {2}:RSI:Last |{3}|" + _last, _strategyIdString, _settings, _security, value);
                 _rsi = value;
                 NotifyPropertyChanged("RSI");
             }
@@ -348,7 +348,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
         public override string ToString()
         {
             return string.Format("{0}:{1}:{2}:{3}:{4}:{5}",
-                bt.ToString(),
+                _security.ToString(),
                 _rsiTop, _rsiBottom, _rsiRetrace, _bollyPeriod, _bollyStdDevs
                );
         }
