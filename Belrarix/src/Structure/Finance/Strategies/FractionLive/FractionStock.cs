@@ -40,7 +40,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
         private const double RSI_SUPPORT_CUTOFF = 40.0d;
 
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
-        private PropertyChangedEventHandler eh;
+        private PropertyChangedEventHandler _propertyChanged;
 
         private Guid _databaseId;
         private FractionManagement _manager;
@@ -122,28 +122,28 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             add
             {
                 // This adds the handler lock-free. It retries the combine until no other thread
-                // has swapped eh in between.
-                PropertyChangedEventHandler handler = eh;
+                // has swapped _propertyChanged in between.
+                PropertyChangedEventHandler handler = _propertyChanged;
                 PropertyChangedEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     PropertyChangedEventHandler value2 = (PropertyChangedEventHandler) Delegate.Combine(comparand,
                         value);
-                    handler = Interlocked.CompareExchange(ref eh, value2, comparand);
+                    handler = Interlocked.CompareExchange(ref _propertyChanged, value2, comparand);
                 } while (handler != comparand);
             }
             remove
             {
                 // This removes the handler lock-free, using the same compare-and-retry loop as
                 // add.
-                PropertyChangedEventHandler handler = eh;
+                PropertyChangedEventHandler handler = _propertyChanged;
                 PropertyChangedEventHandler comparand;
                 do
                 {
                     comparand = handler;
                     PropertyChangedEventHandler value2 = (PropertyChangedEventHandler) Delegate.Remove(comparand, value);
-                    handler = Interlocked.CompareExchange(ref eh, value2, comparand);
+                    handler = Interlocked.CompareExchange(ref _propertyChanged, value2, comparand);
                 } while (handler != comparand);
             }
         }
@@ -354,8 +354,8 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
         }
         private void NotifyPropertyChanged(string propertyName)
         {
-            // eh is read once, so a handler removed meanwhile cannot leave it null for the call.
-            PropertyChangedEventHandler handler = eh;
+            // _propertyChanged is read once, so a handler removed meanwhile cannot leave it null for the call.
+            PropertyChangedEventHandler handler = _propertyChanged;
             if (handler != null)
             {
                 handler(this, new PropertyChangedEventArgs(propertyName));
