@@ -128,9 +128,8 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                 do
                 {
                     comparand = handler;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler) Delegate.Combine(comparand,
-                        value);
-                    handler = Interlocked.CompareExchange(ref _propertyChanged, value2, comparand);
+                    handler = Interlocked.CompareExchange(ref _propertyChanged,
+                        (PropertyChangedEventHandler) Delegate.Combine(comparand, value), comparand);
                 } while (handler != comparand);
             }
             remove
@@ -142,8 +141,8 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                 do
                 {
                     comparand = handler;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler) Delegate.Remove(comparand, value);
-                    handler = Interlocked.CompareExchange(ref _propertyChanged, value2, comparand);
+                    handler = Interlocked.CompareExchange(ref _propertyChanged,
+                        (PropertyChangedEventHandler) Delegate.Remove(comparand, value), comparand);
                 } while (handler != comparand);
             }
         }
