@@ -963,24 +963,24 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             }
             // Integer halving puts any odd share on unit 2, which takes the remainder below. A
             // fill of 401 gives unit 1 200 shares and unit 2 201 shares.
-            var value = order.QuantityFilled / 2;
+            var unitQuantityFilled = order.QuantityFilled / 2;
             // Unit 1 takes the opposite side to the entry, so it closes the position, and it
             // targets the moving average. OnPriceLast moves that target each time the bands are
             // recomputed.
-            _triggeredUnit1 = new FractionUnit(this, _tradingFeed, _settings, !order.IsBuy, order.Price, _movingAverage, value, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
+            _triggeredUnit1 = new FractionUnit(this, _tradingFeed, _settings, !order.IsBuy, order.Price, _movingAverage, unitQuantityFilled, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
             _manager.AddStrategyUnit(_triggeredUnit1);
             _triggeredUnit1.RegisterEntry(order.PriceAverage, order.TimeUpdated);
-            value = order.QuantityFilled - value;
+            unitQuantityFilled = order.QuantityFilled - unitQuantityFilled;
             // Unit 2 also takes the opposite side to the entry. After a buy entry it sells at the
             // upper band, and after a sell entry it buys at the lower band. OnPriceLast keeps this
             // pairing when it moves ExitTarget.
             if (order.IsBuy)
             {
-                _triggeredUnit2 = new FractionUnit(this, _tradingFeed, _settings, false, order.Price, _bollyHigh, value, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
+                _triggeredUnit2 = new FractionUnit(this, _tradingFeed, _settings, false, order.Price, _bollyHigh, unitQuantityFilled, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
             }
             else
             {
-                _triggeredUnit2 = new FractionUnit(this, _tradingFeed, _settings, true, order.Price, _bollyLow, value, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
+                _triggeredUnit2 = new FractionUnit(this, _tradingFeed, _settings, true, order.Price, _bollyLow, unitQuantityFilled, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
             }
             _manager.AddStrategyUnit(_triggeredUnit2);
             _triggeredUnit2.RegisterEntry(order.PriceAverage, order.TimeUpdated);
