@@ -375,7 +375,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                 {
                     if (_bars == null)
                     {
-                        _bars = new OHLCMinuteBars(last.TimeStamp.Date.AddHours(BARS_START), last.TimeStamp.Date.AddHours(BARS_END), TimeSpan.FromMinutes(1));
+                        _bars = new OHLCMinuteBars(last.TimeStamp.Date.AddHours(BARS_START), last.TimeStamp.Date.AddHours(BARS_END), TimeSpan.FromMinutes(BAR_SIZE));
                         if (Log.IsInfoEnabled)
                         {
                             Log.Info("{0}|{1}|OnPriceLast Initialising price bars to {2} minutes between {3} and {4}",
