@@ -287,7 +287,7 @@ namespace Belrarix.Structure.Finance.Strategies.Terrapin
                     if (_bars5min == null)
                     {
                         _bars5min = new OHLCMinuteBars(last.TimeStamp, 
-                            last.TimeStamp.Date.AddHours(16.5), TimeSpan.FromMinutes(5));
+                            last.TimeStamp.Date.AddHours(16.5), TimeSpan.FromMinutes(BAR_SIZE));
                         _bars1min = new OHLCMinuteBars(last.TimeStamp,
                             last.TimeStamp.Date.AddHours(16.5), TimeSpan.FromMinutes(1));
                         Log.Info("{0}|{1}|OnPriceLast Initialising price bars to {2} minutes"
@@ -661,7 +661,7 @@ namespace Belrarix.Structure.Finance.Strategies.Terrapin
         /// </summary>
         void GetFilter(int barIndex)
         {
-            _fastEMA = _bars1min.GetMovingAverage(barIndex, _periodFastEMA * 5, OHLCMinuteBars.Data.Close, OHLCMinuteBars.MAType.SMA);
+            _fastEMA = _bars1min.GetMovingAverage(barIndex, _periodFastEMA * BAR_SIZE, OHLCMinuteBars.Data.Close, OHLCMinuteBars.MAType.SMA);
             // Zero marks "not yet set". Seeding it with the fast value makes the first reading
             // Flat.
             if (_slowSMA == 0) _slowSMA = _fastEMA;
