@@ -281,7 +281,7 @@ namespace Belrarix.Structure.Finance.Strategies.Terrapin
             {
                 try
                 {
-                    int barIndex, newBar5;
+                    int barIndex, barIndex1min;
                     // Bars are created on the first tick and span from its time to 16:30 of its
                     // date. Both series take every tick.
                     if (_bars5min == null)
@@ -293,10 +293,10 @@ namespace Belrarix.Structure.Finance.Strategies.Terrapin
                         Log.Info("{0}|{1}|OnPriceLast Initialising price bars to {2} minutes"
                             + " between {3} and {4}",
                             _security, _id, _bars5min.BarSize, _bars5min.StartTime, _bars5min.EndTime);
-                        // newBar5 receives the 1-minute bar index that GetFilter uses. barIndex is
+                        // barIndex1min receives the 1-minute bar index that GetFilter uses. barIndex is
                         // the 5-minute index that drives the phases.
                         _bars5min.TryAdd(last.TimeStamp, last.Price, last.Volume, out barIndex);
-                        _bars1min.TryAdd(last.TimeStamp, last.Price, last.Volume, out newBar5);
+                        _bars1min.TryAdd(last.TimeStamp, last.Price, last.Volume, out barIndex1min);
                         _barIndex = barIndex;
                         
                     }
@@ -304,7 +304,7 @@ namespace Belrarix.Structure.Finance.Strategies.Terrapin
                     {
                         // we need to see if we have a new 5 minute bar
                         _bars5min.TryAdd(last.TimeStamp, last.Price, last.Volume, out barIndex);
-                        _bars1min.TryAdd(last.TimeStamp, last.Price, last.Volume, out newBar5);
+                        _bars1min.TryAdd(last.TimeStamp, last.Price, last.Volume, out barIndex1min);
                     }
                     switch (_phase)
                     {
@@ -340,7 +340,7 @@ namespace Belrarix.Structure.Finance.Strategies.Terrapin
                             if (_barsInitCount >= _numEntryBars)
                             {
                                 Phase = Phases.Analysing;
-                                GetFilter(newBar5);
+                                GetFilter(barIndex1min);
                                 GetChannel(barIndex);
                                 _mid = _bars1min.Mid;
                             }
@@ -354,13 +354,13 @@ namespace Belrarix.Structure.Finance.Strategies.Terrapin
                                 // before GetFilter replaces it. Otherwise both would be equal and
                                 // the filter would read Flat.
                                 _slowSMA = _fastEMA;
-                                GetFilter(newBar5);
+                                GetFilter(barIndex1min);
                             }
                             else if (last.Price != _last)
                             {
                                 // _last still holds the previous tick here, because Last is only
                                 // set in the finally block.
-                                GetFilter(newBar5);
+                                GetFilter(barIndex1min);
                             }
                             double currentBarHigh = _bars5min.High;
                             double currentBarLow = _bars5min.Low;
