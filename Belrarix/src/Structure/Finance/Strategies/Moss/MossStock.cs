@@ -275,9 +275,8 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
             // Built without the security, unlike ToString. The property setters then replace it
             // with ToString output, security included.
             _settings = string.Format("{0}:{1}:{2}:{3}:{4}", _rsiTop, _rsiBottom, _rsiRetrace, _bollyPeriod, _bollyStdDevs);
-            // Orders always go to the BATE listing. The cast expects the listing to be a
-            // StockListing.
-            _listing = (StockListing)security.Listings[ExchangeMIC.BATE];
+            // Orders always go to the BATE listing.
+            _listing = security.Listings[ExchangeMIC.BATE];
             Phase = Phases.Initialised;
 
             // Starts at -1 so the first real bar index always counts as a new bar.
