@@ -366,15 +366,15 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                                 // One tick can jump several bars, so the gap is added in one step.
                                 // The count is clamped to BollyPeriod + 1, which is just enough to
                                 // leave warm-up.
-                                var index = barIndex - _barIndex;
+                                var newBars = barIndex - _barIndex;
                                 //Rather than just ++ we need to catch any bars we were dozing through
-                                if (index + _barsInitCount > _bollyPeriod)
+                                if (newBars + _barsInitCount > _bollyPeriod)
                                 {
                                     //If we go straight from the start of _bars.Start we don't just want to add the index since it's the whole bar period and
                                     //the start may be lik 7:30am so we need to ct it were Data starts to better simulate the future.
                                     _barsInitCount = _bollyPeriod + 1;
                                 }
-                                else _barsInitCount += index;
+                                else _barsInitCount += newBars;
 
                                 _barIndex = barIndex;
                             }
