@@ -595,7 +595,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                         Phase = Phases.Analysing;
                         return false; // We didn't trade                          
                     }
-                    else //We're still bopuncing about with no real change up or down
+                    else //We're still bouncing about with no real change up or down
                     {
                         _phase4RSI = _rsi;
                         Phase = Phases.Phase4;
@@ -688,7 +688,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                         _phase2RSI = _rsi;
                         return false; // Stay in phase 2
                     }
-                    else if (_rsi > _phase1RSI) // We've bopuncedx upto a new high
+                    else if (_rsi > _phase1RSI) // We've bounced up to a new high
                     {
                         _phase1RSI = _rsi;
                         _phase1Price = price;
