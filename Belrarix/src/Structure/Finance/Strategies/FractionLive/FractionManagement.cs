@@ -62,7 +62,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
 
             Log.Info("Creating FractionStock {0} with a UnitValue({1}), RSITop({2}), RSIBottom({3}), RSIRetrace({4}), BollyPeriod({5}), BollySTDEV({6})",
                 security, unitValue, rsiTop, rsiBottom, rsiRetrace, bollyPeriod, bollyStdDevs);
-            var strategy = Strategies.AddOrUpdate(id, key =>
+            return Strategies.AddOrUpdate(id, key =>
             {
                 FractionStock opp = new FractionStock(this, _tradingFeed, security, id, account, unitValue, rsiTop, rsiBottom, rsiRetrace, bollyPeriod, bollyStdDevs);
                 // The feed subscription happens only when a new strategy is built; updates reuse
@@ -84,7 +84,6 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                 }
                 return inStrategy;
             });
-            return strategy;
         }
 
         public void AddStrategyUnit(FractionUnit unit)
@@ -94,7 +93,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             // One summary per strategy; the first unit creates it and subscribes it to the
             // security's prices, later units are just appended. ViewUnits and ViewUnitSummary must
             // be set before this is called.
-            var strategySummary = ViewUnitSummary.AddOrUpdate(unit.Strategy, key =>
+            ViewUnitSummary.AddOrUpdate(unit.Strategy, key =>
             {
                 var summary = new StrategyUnitSummary(key, unit.Name);
                 _marketFeed.SubscribeLast(key.Security, summary);
