@@ -40,12 +40,12 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
         private const double RSI_SUPPORT_CUTOFF = 40.0d;
 
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
-        private PropertyChangedEventHandler eh;
+        private PropertyChangedEventHandler _propertyChanged;
 
         private Guid _databaseId;
         private FractionManagement _manager;
         private ITradingFeedAdaptor _tradingFeed;
-        private StockSecurity bt;
+        private StockSecurity _security;
         private StockListing _listing;
         private Phases _phase;
         private OHLCMinuteBars _bars;
@@ -90,7 +90,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             _tradingFeed = tradingFeed;
             DatabaseId = databaseId;
             Account = account;
-            this.bt = security;
+            this._security = security;
             this._unitValue = unitValue;
             this._rsiTop = rsiTop;
             this._rsiBottom = rsiBottom;
@@ -122,28 +122,27 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             add
             {
                 // This adds the handler lock-free. It retries the combine until no other thread
-                // has swapped eh in between.
-                PropertyChangedEventHandler handler = eh;
+                // has swapped _propertyChanged in between.
+                PropertyChangedEventHandler handler = _propertyChanged;
                 PropertyChangedEventHandler comparand;
                 do
                 {
                     comparand = handler;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler) Delegate.Combine(comparand,
-                        value);
-                    handler = Interlocked.CompareExchange(ref eh, value2, comparand);
+                    handler = Interlocked.CompareExchange(ref _propertyChanged,
+                        (PropertyChangedEventHandler) Delegate.Combine(comparand, value), comparand);
                 } while (handler != comparand);
             }
             remove
             {
                 // This removes the handler lock-free, using the same compare-and-retry loop as
                 // add.
-                PropertyChangedEventHandler handler = eh;
+                PropertyChangedEventHandler handler = _propertyChanged;
                 PropertyChangedEventHandler comparand;
                 do
                 {
                     comparand = handler;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler) Delegate.Remove(comparand, value);
-                    handler = Interlocked.CompareExchange(ref eh, value2, comparand);
+                    handler = Interlocked.CompareExchange(ref _propertyChanged,
+                        (PropertyChangedEventHandler) Delegate.Remove(comparand, value), comparand);
                 } while (handler != comparand);
             }
         }
@@ -165,11 +164,11 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                     // the ticks take.
                     if (value && _phase == Phases.FillFailure)
                     {
-                        Log.Info("{0}|{1}|IsEnabled User has re-enabled after a fill failure", bt, _settings);
+                        Log.Info("{0}|{1}|IsEnabled User has re-enabled after a fill failure", _security, _settings);
                         Phase = Phases.BuildingData;
                     }
                 }
-                Log.Info("{0}|{1}|IsEnabled {2} ", bt, _settings, value ? "enabled" : "disabled");
+                Log.Info("{0}|{1}|IsEnabled {2} ", _security, _settings, value ? "enabled" : "disabled");
                 NotifyPropertyChanged("IsEnabled");
             }
         }
@@ -182,7 +181,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             set
 			{
                 if (Log.IsInfoEnabled)
-				    Log.Info("{0}|{1}|Account changing from {2} to {3}", new object[]{bt, _settings, _account, value});
+				    Log.Info("{0}|{1}|Account changing from {2} to {3}", new object[]{_security, _settings, _account, value});
                 lock (_lock)
                 {
                     _account = value;
@@ -339,7 +338,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             get { return _rsi; }
             private set
             {
-                if (Log.IsTraceEnabled) Log.Trace("{0}|{1}| {2}:RSI:Last |{3}|" + _last, _strategyIdString, _settings, bt, value);
+                if (Log.IsTraceEnabled) Log.Trace("{0}|{1}| {2}:RSI:Last |{3}|" + _last, _strategyIdString, _settings, _security, value);
                 _rsi = value;
                 NotifyPropertyChanged("RSI");
             }
@@ -348,14 +347,14 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
         public override string ToString()
         {
             return string.Format("{0}:{1}:{2}:{3}:{4}:{5}",
-                bt.ToString(),
+                _security.ToString(),
                 _rsiTop, _rsiBottom, _rsiRetrace, _bollyPeriod, _bollyStdDevs
                );
         }
         private void NotifyPropertyChanged(string propertyName)
         {
-            // eh is read once, so a handler removed meanwhile cannot leave it null for the call.
-            PropertyChangedEventHandler handler = eh;
+            // _propertyChanged is read once, so a handler removed meanwhile cannot leave it null for the call.
+            PropertyChangedEventHandler handler = _propertyChanged;
             if (handler != null)
             {
                 handler(this, new PropertyChangedEventArgs(propertyName));
@@ -376,7 +375,7 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
                 {
                     if (_bars == null)
                     {
-                        _bars = new OHLCMinuteBars(last.TimeStamp.Date.AddHours(BARS_START), last.TimeStamp.Date.AddHours(BARS_END), TimeSpan.FromMinutes(1));
+                        _bars = new OHLCMinuteBars(last.TimeStamp.Date.AddHours(BARS_START), last.TimeStamp.Date.AddHours(BARS_END), TimeSpan.FromMinutes(BAR_SIZE));
                         if (Log.IsInfoEnabled)
                         {
                             Log.Info("{0}|{1}|OnPriceLast Initialising price bars to {2} minutes between {3} and {4}",
@@ -964,24 +963,24 @@ namespace Belrarix.Structure.Finance.Strategies.FractionLive
             }
             // Integer halving puts any odd share on unit 2, which takes the remainder below. A
             // fill of 401 gives unit 1 200 shares and unit 2 201 shares.
-            var value = order.QuantityFilled / 2;
+            var unitQuantityFilled = order.QuantityFilled / 2;
             // Unit 1 takes the opposite side to the entry, so it closes the position, and it
             // targets the moving average. OnPriceLast moves that target each time the bands are
             // recomputed.
-            _triggeredUnit1 = new FractionUnit(this, _tradingFeed, _settings, !order.IsBuy, order.Price, _movingAverage, value, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
+            _triggeredUnit1 = new FractionUnit(this, _tradingFeed, _settings, !order.IsBuy, order.Price, _movingAverage, unitQuantityFilled, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
             _manager.AddStrategyUnit(_triggeredUnit1);
             _triggeredUnit1.RegisterEntry(order.PriceAverage, order.TimeUpdated);
-            value = order.QuantityFilled - value;
+            unitQuantityFilled = order.QuantityFilled - unitQuantityFilled;
             // Unit 2 also takes the opposite side to the entry. After a buy entry it sells at the
             // upper band, and after a sell entry it buys at the lower band. OnPriceLast keeps this
             // pairing when it moves ExitTarget.
             if (order.IsBuy)
             {
-                _triggeredUnit2 = new FractionUnit(this, _tradingFeed, _settings, false, order.Price, _bollyHigh, value, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
+                _triggeredUnit2 = new FractionUnit(this, _tradingFeed, _settings, false, order.Price, _bollyHigh, unitQuantityFilled, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
             }
             else
             {
-                _triggeredUnit2 = new FractionUnit(this, _tradingFeed, _settings, true, order.Price, _bollyLow, value, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
+                _triggeredUnit2 = new FractionUnit(this, _tradingFeed, _settings, true, order.Price, _bollyLow, unitQuantityFilled, _phase1RSI, _phase2RSI, _phase3RSI, _phase4RSI, _phase1Price, _phase3Price);
             }
             _manager.AddStrategyUnit(_triggeredUnit2);
             _triggeredUnit2.RegisterEntry(order.PriceAverage, order.TimeUpdated);

@@ -275,9 +275,8 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
             // Built without the security, unlike ToString. The property setters then replace it
             // with ToString output, security included.
             _settings = string.Format("{0}:{1}:{2}:{3}:{4}", _rsiTop, _rsiBottom, _rsiRetrace, _bollyPeriod, _bollyStdDevs);
-            // Orders always go to the BATE listing. The cast expects the listing to be a
-            // StockListing.
-            _listing = (StockListing)security.Listings[ExchangeMIC.BATE];
+            // Orders always go to the BATE listing.
+            _listing = security.Listings[ExchangeMIC.BATE];
             Phase = Phases.Initialised;
 
             // Starts at -1 so the first real bar index always counts as a new bar.
@@ -367,15 +366,15 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                                 // One tick can jump several bars, so the gap is added in one step.
                                 // The count is clamped to BollyPeriod + 1, which is just enough to
                                 // leave warm-up.
-                                var index = barIndex - _barIndex;
+                                var newBars = barIndex - _barIndex;
                                 //Rather than just ++ we need to catch any bars we were dozing through
-                                if (index + _barsInitCount > _bollyPeriod)
+                                if (newBars + _barsInitCount > _bollyPeriod)
                                 {
                                     //If we go straight from the start of _bars.Start we don't just want to add the index since it's the whole bar period and
                                     //the start may be lik 7:30am so we need to ct it were Data starts to better simulate the future.
                                     _barsInitCount = _bollyPeriod + 1;
                                 }
-                                else _barsInitCount += index;
+                                else _barsInitCount += newBars;
 
                                 _barIndex = barIndex;
                             }
@@ -596,7 +595,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                         Phase = Phases.Analysing;
                         return false; // We didn't trade                          
                     }
-                    else //We're still bopuncing about with no real change up or down
+                    else //We're still bouncing about with no real change up or down
                     {
                         _phase4RSI = _rsi;
                         Phase = Phases.Phase4;
@@ -689,7 +688,7 @@ namespace Belrarix.Structure.Finance.Strategies.Moss
                         _phase2RSI = _rsi;
                         return false; // Stay in phase 2
                     }
-                    else if (_rsi > _phase1RSI) // We've bopuncedx upto a new high
+                    else if (_rsi > _phase1RSI) // We've bounced up to a new high
                     {
                         _phase1RSI = _rsi;
                         _phase1Price = price;
