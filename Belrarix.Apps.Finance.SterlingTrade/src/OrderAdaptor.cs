@@ -267,7 +267,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             structOrder.nPriceType = (Int32)GetSTIPriceType(order.Type);
             structOrder.bstrTif = ((Char)GetSTItif(order.Duration)).ToString();
             structOrder.bstrDestination = destination;
-            structOrder.bstrListingExch = GetSTIListingExcahnge(order.Listing.Exchange);
+            structOrder.bstrListingExch = GetSTIListingExchange(order.Listing.Exchange);
             structOrder.bstrClOrderId = order.OrderIdClient;
 
             // Mapped before it is sent, so that the first update finds it
@@ -696,7 +696,7 @@ namespace Belrarix.Apps.Finance.SterlingTrader
             return "BATSCYCLE";
         }
 
-        String GetSTIListingExcahnge(ExchangeMIC exchangeMIC)
+        String GetSTIListingExchange(ExchangeMIC exchangeMIC)
         {
             switch (exchangeMIC)
             {
